@@ -1,0 +1,22 @@
+using System.Windows.Forms;
+using Xunit;
+
+namespace Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void StartReadsSystemConfigAndShowsTheShell()
+        {
+            var systemConfig = Start.Program.ReadSystemConfig();
+            Assert.Equal("127.0.0.1", systemConfig["DBIP"]);
+            using (var shell = new Start.Shell(systemConfig))
+            {
+                shell.Show();
+                Application.DoEvents();
+                Assert.True(shell.Visible);
+                Assert.Same(shell.MainMenu, shell.MainMenuStrip);
+            }
+        }
+    }
+}
