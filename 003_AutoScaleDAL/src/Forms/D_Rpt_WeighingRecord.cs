@@ -5,7 +5,6 @@ namespace AutoScale.DAL.Forms
     using System;
     using System.Text;
     using System.Data;
-    using AutoScale.Model.Forms;
     /// <summary>
     /// Data access for the per-recipe batch report: total batches, faulty batches and faulty
     /// percentage over a date range.

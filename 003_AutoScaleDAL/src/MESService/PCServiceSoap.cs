@@ -1,9 +1,7 @@
 using System;
-using FormSystem.Model;
 using System.Data.Objects;
 using System.Transactions;
 using System.Data.Objects.SqlClient;
-using FormSystem.DBUtility;
 using AutoScale.DAL.MESService;
 using System.ServiceModel;
 using System.Xml.Serialization;

@@ -1,0 +1,19 @@
+using System;
+
+namespace ControllerLib.Business.Event
+{
+    /// <summary>
+    /// 列表新增事件参数
+    /// </summary>
+    public class NListEventArgs<T> : EventArgs
+    {
+        public T Item { get; }
+        public int Index { get; }
+
+        public NListEventArgs(T item, int index)
+        {
+            Item = item;
+            Index = index;
+        }
+    }
+}
