@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # bash run.sh test           builds everything and runs all tests
-# bash run.sh start [args]   builds and starts the program
+# bash run.sh start <user>   builds and starts the program as that user
 set -e
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
@@ -20,6 +20,19 @@ install() {
     fi
 }
 
+# 启动替身：SQL Server（端口 14330，数据目录 $1，建表并写入示例数据）与 PLC；退出时停止
+standins() {
+    mkdir -p "$1"
+    dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll 14330 "$1" AutoScale=Start/Sql/Schema.sql AutoScale=Start/Sql/SampleData.sql > "$1/sql.log" 2>&1 &
+    pids="$!"
+    dotnet stubs/Plc/bin/Debug/net10.0/Plc.dll Start/Xml/OpcServers.xml > "$1/plc.log" 2>&1 &
+    pids="$pids $!"
+    trap 'kill $pids 2>/dev/null' EXIT
+    trap 'exit 1' INT TERM
+    for i in $(seq 100); do grep -q listening "$1/sql.log" && return; sleep 0.2; done
+    cat "$1/sql.log"; exit 1
+}
+
 # 在 X 服务器上运行（没有 DISPLAY 时用 Xvfb）
 x() { if [ -n "$DISPLAY" ]; then "$@"; else xvfb-run -a -s "-screen 0 1280x800x24" "$@"; fi; }
 
@@ -27,15 +40,18 @@ case "$1" in
     test)
         install
         dotnet build Controller.sln
+        rm -rf .run/test
+        standins .run/test
         x dotnet test tests/Tests.csproj --no-build
         ;;
     start)
         shift
         install
         dotnet build Controller.sln
+        standins .run/db
         x mono Start/bin/Debug/net48/Start.exe "$@"
         ;;
     *)
-        echo "usage: bash run.sh test | start [args]"; exit 2
+        echo "usage: bash run.sh test | start <user>"; exit 2
         ;;
 esac

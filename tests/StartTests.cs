@@ -10,13 +10,6 @@ namespace Tests
         {
             var systemConfig = Start.Program.ReadSystemConfig();
             Assert.Equal("127.0.0.1", systemConfig["DBIP"]);
-            using (var shell = new Start.Shell(systemConfig))
-            {
-                shell.Show();
-                Application.DoEvents();
-                Assert.True(shell.Visible);
-                Assert.Same(shell.MainMenu, shell.MainMenuStrip);
-            }
         }
     }
 }

@@ -1,8 +1,5 @@
 using CommonControl;
-using CommonExtension;
 using Common;
-using Opc.Ua;
-using Opc.Ua.Client;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -35,7 +32,7 @@ namespace ControllerLib.Business.Component
                 arrLog.Add(string.Format("机台本地{0}", this.SystemState.Loacl));
                 arrLog.Add(string.Format("机台远端{0}", this.SystemState.Remote));
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "ACALL");
-                if (MachineAttribute.SystemButtonRun == SRunEnum.Run)
+                if (MachineAttribute.SystemButtonRun == SRunEnum.Running)
                 {
                     if (MachineAttribute.Lines != null && MachineAttribute.Lines.Count() > 1)
                     {
@@ -198,7 +195,7 @@ namespace ControllerLib.Business.Component
                 arrLog.Add(string.Format("机台本地{0}", this.SystemState.Loacl));
                 arrLog.Add(string.Format("机台远端{0}", this.SystemState.Remote));
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "BCALL");
-                if (MachineAttribute.SystemButtonRun == SRunEnum.Run)
+                if (MachineAttribute.SystemButtonRun == SRunEnum.Running)
                 {
                     if (MachineAttribute.Lines != null && MachineAttribute.Lines.Count() > 1)
                     {

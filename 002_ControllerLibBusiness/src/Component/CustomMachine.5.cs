@@ -11,17 +11,12 @@ using LibCommClient;
 using ControllerLib.Business;
 using System.Timers;
 using ControllerLib.Business.Model;
-using ControllerLib.Business.PLCTask;
 using ControllerLib.Business.Event;
 using ControllerLib.Business.Enum;
-using LibCommClient.Message;
 using ControllerLib.Business.Component;
 using ControllerLib.Business.Scales;
-using ControllerLib.Business.DB;
 using ControllerLib.Business.Convert;
-using Controller.Common;
 using Opc.Ua.Reference.Client.Handshake;
-using ControllerLib.Business.Scales.Scales_DB;
 using Opc.Ua.Reference.Client.Event;
 
 namespace ControllerLib.Business.Component

@@ -1,11 +1,8 @@
 #pragma warning disable IDE1006 // 命名样式
 #pragma warning restore IDE1006 // 命名样式
-using ControllerLib.Business.Logic;
 using ControllerLib.Business.Model;
 using ControllerLib.Business.Scales;
-using Controller.Common;
 using Common;
-using Common.Model;
 using ControllerDAL;
 using ControllerModel;
 using Opc.Ua.Reference.Client;

@@ -1,7 +1,6 @@
 using Common;
 using ControllerDAL;
 using ControllerLib.Business.Convert;
-using ControllerLib.Business.Entity;
 using ControllerLib.Business.Enum;
 using ControllerLib.Business.Model;
 using System;

@@ -1,17 +1,13 @@
 using ControllerLib.Business.ScanBarcodeProofing;
 using ControllerModel;
 using Opc.Ua.Reference.Client;
-using Opc.Ua.Reference.Client.Cache;
-using Opc.Ua.Reference.Client.ClientHelp;
 using Opc.Ua.Reference.Client.Device;
-using Opc.Ua.Reference.Client.Nodes;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using Controller.Common.Audible;
 using ControllerLib.Business.Model;
 
 namespace ControllerLib.Business.Component

@@ -6,14 +6,9 @@ using Opc.Ua.Reference.Client.Device;
 using Opc.Ua.Reference.Client;
 using ControllerModel;
 using ControllerLib.Business.Model;
-using ControllerLib.Business.Equipment;
 using ControllerDAL;
 using System.Threading.Tasks;
-using ControllerLib.Business.Equipment.Conveying.Factory;
-using ControllerLib.Business.Equipment.Material.AddItems;
-using ControllerLib.Business.Equipment.Material.AddItems.StorageTank;
 using Common;
-using Opc.Ua.Reference.Client.Nodes;
 
 namespace ControllerLib.Business.Component
 {

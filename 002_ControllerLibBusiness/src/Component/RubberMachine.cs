@@ -1,8 +1,8 @@
+using Common;
 using ControllerLib.Business.Convert;
 using ControllerLib.Business.Enum;
 using ControllerLib.Business.Model;
 using ControllerLib.Business.Scales;
-using Controller.Common;
 using Opc.Ua.Reference.Client.Device;
 using System;
 using System.Collections;
@@ -90,11 +90,11 @@ namespace ControllerLib.Business.Component
                             SectionFormula.Batch = ScaleFormula.Batch;
                             SectionFormula.CurrentBatch = ScaleFormula.CurrentBatch;
                             SectionFormula.SectionProductionEnum = SectionProductionEnum.InMeasurement;
-                            // Batch feedback is sent only when the order has scales beyond Main,
+                            // Batch feedback is sent only when the order has scales beyond the rubber scale,
                             // and only when this scale has moved past the order's batch. For
                             // example, scale batch 4 against order batch 3 reports 4, and equal
                             // values report nothing.
-                            if (WorkOrderModel.ScaleFormulaModels.Count(ft => ft.ScaleType > ScaleTypeEnum.Main) > 0)
+                            if (WorkOrderModel.ScaleFormulaModels.Count(ft => ft.ScaleType > ScaleTypeEnum.RubberScale) > 0)
                             {
                                 if (ScaleFormula.CurrentBatch > WorkOrderModel.CurrentBatch)
                                 {
@@ -309,12 +309,12 @@ namespace ControllerLib.Business.Component
                                     AddWorkOrderCompletion(m);
                                     UpdateWorkOrderFinishBatch(m.WorkOrderNo, m.Batch);
                                 }
-                                // On the last batch the order state becomes Stop if TargetBatch
-                                // was lowered below Batch, and Warn otherwise. For example, target
-                                // 3 with batch 5 gives Stop.
+                                // On the last batch the order state becomes 1 (stopped early) if
+                                // TargetBatch was lowered below Batch, and 3 (finished) otherwise.
+                                // For example, target 3 with batch 5 gives 1.
                                 if (ScaleFormula.CurrentBatch >= ScaleFormula.Batch)
                                 {
-                                    OnUpdateWorkOrderState(WorkOrderModel.WorkOrderNo, ScaleFormula.TargetBatch < ScaleFormula.Batch ? (int)WorkOrderProductionEnum.Stop : (int)WorkOrderProductionEnum.Warn);
+                                    OnUpdateWorkOrderState(WorkOrderModel.WorkOrderNo, ScaleFormula.TargetBatch < ScaleFormula.Batch ? 1 : 3);
                                 }
 
                             }
@@ -445,7 +445,7 @@ namespace ControllerLib.Business.Component
                                                 // either case.
                                                 if (ScaleFormula.CurrentBatch >= ScaleFormula.TargetBatch)
                                                 {
-                                                    OnUpdateWorkOrderState(WorkOrderModel.WorkOrderNo, ScaleFormula.TargetBatch < ScaleFormula.Batch ? (int)WorkOrderProductionEnum.Stop : (int)WorkOrderProductionEnum.Warn);
+                                                    OnUpdateWorkOrderState(WorkOrderModel.WorkOrderNo, ScaleFormula.TargetBatch < ScaleFormula.Batch ? 1 : 3);
                                                 }
                                                 listWorkOrders.RemoveAll(w => w.WorkOrderNo == WorkOrderNo);
                                                 // An empty work order number with batch 0 reports
@@ -457,7 +457,7 @@ namespace ControllerLib.Business.Component
                                         {
                                             if (ScaleFormula.CurrentBatch >= ScaleFormula.TargetBatch)
                                             {
-                                                OnUpdateWorkOrderState(WorkOrderModel.WorkOrderNo, ScaleFormula.TargetBatch < ScaleFormula.Batch ? (int)WorkOrderProductionEnum.Stop : (int)WorkOrderProductionEnum.Warn);
+                                                OnUpdateWorkOrderState(WorkOrderModel.WorkOrderNo, ScaleFormula.TargetBatch < ScaleFormula.Batch ? 1 : 3);
                                             }
                                             listWorkOrders.RemoveAll(w => w.WorkOrderNo == WorkOrderNo);
                                             OnWorkOrderBatchChange("", 0, true);
@@ -476,15 +476,15 @@ namespace ControllerLib.Business.Component
                 }
                 else
                 {
-                    // When the order has scales other than Main, it ends only at its target batch
+                    // When the order has scales other than the rubber scale, it ends only at its target batch
                     // with no section still waiting for discharge.
-                    if (WorkOrderModel != null && WorkOrderModel.ScaleFormulaModels != null && WorkOrderModel.ScaleFormulaModels.Count(st => st.ScaleType != ScaleTypeEnum.Main) > 0)
+                    if (WorkOrderModel != null && WorkOrderModel.ScaleFormulaModels != null && WorkOrderModel.ScaleFormulaModels.Count(st => st.ScaleType != ScaleTypeEnum.RubberScale) > 0)
                     {
                         if (WorkOrderModel.CurrentBatch >= WorkOrderModel.TargetBatch)
                         {
                             if (WorkOrderModel.SectionDischarges.Count(kr => kr.SectionDischargeStatus == SectionDischargeEnum.WaitingDischarge) == 0)
                             {
-                                OnUpdateWorkOrderState(WorkOrderModel.WorkOrderNo, WorkOrderModel.TargetBatch < WorkOrderModel.Batch ? (int)WorkOrderProductionEnum.Stop : (int)WorkOrderProductionEnum.Warn);
+                                OnUpdateWorkOrderState(WorkOrderModel.WorkOrderNo, WorkOrderModel.TargetBatch < WorkOrderModel.Batch ? 1 : 3);
                                 listWorkOrders.RemoveAll(w => w.WorkOrderNo == WorkOrderNo);
                                 OnWorkOrderBatchChange("", 0, true);
                             }
@@ -492,7 +492,7 @@ namespace ControllerLib.Business.Component
                     }
                     else
                     {
-                        OnUpdateWorkOrderState(WorkOrderModel.WorkOrderNo, WorkOrderModel.TargetBatch < WorkOrderModel.Batch ? (int)WorkOrderProductionEnum.Stop : (int)WorkOrderProductionEnum.Warn);
+                        OnUpdateWorkOrderState(WorkOrderModel.WorkOrderNo, WorkOrderModel.TargetBatch < WorkOrderModel.Batch ? 1 : 3);
                         listWorkOrders.RemoveAll(w => w.WorkOrderNo == WorkOrderNo);
                         OnWorkOrderBatchChange("", 0, true);
                     }

@@ -137,7 +137,7 @@ namespace MenuRole.Forms
             // 
             this.msFormRole.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.saveFEnable});
-            this.msFormRole.Name = "msRole";
+            this.msFormRole.Name = "msFormRole";
             this.msFormRole.Size = new System.Drawing.Size(101, 26);
             // 
             // saveFEnable

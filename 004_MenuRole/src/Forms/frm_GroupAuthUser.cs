@@ -443,7 +443,7 @@ namespace MenuRole.Forms
                         authModel.UserGroupNo = cbRoles.SelectedValue.ToString();
                         authModel.MenuNo = param.MenuNo;
                         authModel.ParentAuthNo = parentAuthNo;
-                        authModel.AuthType = param.Type.ToString();
+                        authModel.AuthType = ((int)param.Type).ToString();
                         authModel.IsDisplay = "0";
                         authModel.IsEnable = param.IsEnable;
                         authModelList.Add(authModel);
@@ -654,7 +654,7 @@ namespace MenuRole.Forms
                         authModel.UserGroupNo = cbRoles.SelectedValue.ToString();
                         authModel.MenuNo = param.MenuNo;
                         authModel.ParentAuthNo = parentAuthNo;
-                        authModel.AuthType = param.Type.ToString();
+                        authModel.AuthType = ((int)param.Type).ToString();
                         authModel.IsDisplay = param.IsDisplay;
                         authModel.IsEnable = "0";
                         authModelList.Add(authModel);

@@ -4,6 +4,7 @@ using MenuRole.Model;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.Windows.Forms;
 
 namespace MenuRole.Forms
@@ -11,6 +12,8 @@ namespace MenuRole.Forms
     /// <summary>
     /// 增加用户组
     /// </summary>
+    [Export(typeof(ComponentParts.IFormManageCompose))]
+    [ExportMetadata("name", "MI051305")]
     public partial class frm_UserAGroup : frm_template
     {
         /// <summary>
@@ -27,7 +30,8 @@ namespace MenuRole.Forms
         /// <summary>
         /// 增加用户组
         /// </summary>
-        public frm_UserAGroup(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLangs)
+        [ImportingConstructor]
+        public frm_UserAGroup([Import("SystemConfig")] Dictionary<string, string> dicConfig, [Import("Languages")] Dictionary<string, Hashtable> dicLangs)
         {
             InitializeComponent();
             this.dicConfig = dicConfig;
