@@ -321,7 +321,7 @@ namespace ControllerLib.Business.Component
                 else
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add("未查询到当前磅秤信息或正在计量的工单 CustomMachine_OnDischargeComplete");
+                    arrLog.Add("未查询到当前磅秤信息或正在计量的工单 CustomMachine_OnCheckComplete");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, LogType.PLCBusiness, ScaleProperty.ScaleType.ToString());
                 }
 

@@ -190,7 +190,7 @@ namespace ControllerLib.Business.Component
             try
             {
                 arrLog = new ArrayList();
-                arrLog.Add("A 叫料信号 执行判断");
+                arrLog.Add("B 叫料信号 执行判断");
                 arrLog.Add("机台状态" + MachineAttribute.SystemButtonRun.ToString());
                 arrLog.Add(string.Format("机台本地{0}", this.SystemState.Loacl));
                 arrLog.Add(string.Format("机台远端{0}", this.SystemState.Remote));
@@ -296,7 +296,7 @@ namespace ControllerLib.Business.Component
                             else
                             {
                                 arrLog = new ArrayList();
-                                arrLog.Add("没有获取到工单，执行生产");
+                                arrLog.Add("没有需要生产的工单");
                                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "BCALL");
                             }
                         }

@@ -360,10 +360,18 @@ namespace ControllerLib.Business.Component
                         {
                             if (HostScales.Count() > 0)
                             {
-                                // The indicator update and the copying of the work order and batch
-                                // run later, on the UI thread. AddMachineAlarm below is called
-                                // from this thread without waiting for that work.
-                                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                                if (HostScales[0].MeasuringSection != null)
+                                {
+                                    // The record takes the work order and batch of the scale's
+                                    // current measuring section. If the scale has no section,
+                                    // they stay unset.
+                                    AlarmModel.WorkOrderNo = HostScales[0].MeasuringSection.WorkOrderNo;
+                                    AlarmModel.Batch = HostScales[0].MeasuringSection.CurrentBatch;
+                                }
+                                // The indicator update runs later, on the UI thread. The work order
+                                // and batch are copied above, before AddMachineAlarm below is called
+                                // from this thread.
+                                BeginInvokeUI(new Action(() =>
                                 {
                                     if (HostScales[0].AlarmStateValues.Count() >= AlarmItem.ServerHandle)
                                     {
@@ -373,14 +381,6 @@ namespace ControllerLib.Business.Component
                                         // list.
                                         HostScales[0].AlarmStateValues[AlarmItem.ServerHandle - 1].Value = (bool)AlarmItem.Value;
                                     }
-                                    if (HostScales[0].MeasuringSection != null)
-                                    {
-                                        // The record takes the work order and batch of the scale's
-                                        // current measuring section. If the scale has no section,
-                                        // they stay unset.
-                                        AlarmModel.WorkOrderNo = HostScales[0].MeasuringSection.WorkOrderNo;
-                                        AlarmModel.Batch = HostScales[0].MeasuringSection.CurrentBatch;
-                                    }
                                 }));
                             }
                             
@@ -389,16 +389,16 @@ namespace ControllerLib.Business.Component
                         {
                             if (HostScales.Count() > 1)
                             {
-                                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                                if (HostScales[1].MeasuringSection != null)
+                                {
+                                    AlarmModel.WorkOrderNo = HostScales[1].MeasuringSection.WorkOrderNo;
+                                    AlarmModel.Batch = HostScales[1].MeasuringSection.CurrentBatch;
+                                }
+                                BeginInvokeUI(new Action(() =>
                                 {
                                     if (HostScales[1].AlarmStateValues.Count() >= AlarmItem.ServerHandle)
                                     {
                                         HostScales[1].AlarmStateValues[AlarmItem.ServerHandle - 1].Value = (bool)AlarmItem.Value;
-                                    }
-                                    if (HostScales[1].MeasuringSection != null)
-                                    {
-                                        AlarmModel.WorkOrderNo = HostScales[1].MeasuringSection.WorkOrderNo;
-                                        AlarmModel.Batch = HostScales[1].MeasuringSection.CurrentBatch;
                                     }
                                 }));
                             }
@@ -408,16 +408,16 @@ namespace ControllerLib.Business.Component
                         {
                             if (HostScales.Count() > 2)
                             {
-                                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                                if (HostScales[2].MeasuringSection != null)
+                                {
+                                    AlarmModel.WorkOrderNo = HostScales[2].MeasuringSection.WorkOrderNo;
+                                    AlarmModel.Batch = HostScales[2].MeasuringSection.CurrentBatch;
+                                }
+                                BeginInvokeUI(new Action(() =>
                                 {
                                     if (HostScales[2].AlarmStateValues.Count() >= AlarmItem.ServerHandle)
                                     {
                                         HostScales[2].AlarmStateValues[AlarmItem.ServerHandle - 1].Value = (bool)AlarmItem.Value;
-                                    }
-                                    if (HostScales[2].MeasuringSection != null)
-                                    {
-                                        AlarmModel.WorkOrderNo = HostScales[2].MeasuringSection.WorkOrderNo;
-                                        AlarmModel.Batch = HostScales[2].MeasuringSection.CurrentBatch;
                                     }
                                 }));
                             }
@@ -440,6 +440,14 @@ namespace ControllerLib.Business.Component
                 // already queued to the UI thread still run.
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.计量设备报警);
             }
+        }
+
+        /// <summary>
+        /// 在界面线程执行（WPF 应用的 Dispatcher）
+        /// </summary>
+        private void BeginInvokeUI(Action action)
+        {
+            Application.Current.Dispatcher.BeginInvoke(action);
         }
     }
 }

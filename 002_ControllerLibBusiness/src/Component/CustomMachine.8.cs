@@ -307,6 +307,7 @@ namespace ControllerLib.Business.Component
                 {
                     arrLog = new ArrayList();
                     arrLog.Add("密炼机叫主磅信号，主磅本地端");
+                    Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.Process, "Process");
                 }
 
             }
@@ -461,11 +462,11 @@ namespace ControllerLib.Business.Component
                                 SerialNo = SerialNo.ToString(),
                                 WorkOrderNo = item["WorkOrderNo"].ToString(),
                                 FormulaNo = item["ProductNo"].ToString(),
-                                Batch = item["TargetBatchNum"] != null ? System.Convert.ToInt32(item["TargetBatchNum"].ToString()) : 0,
-                                TargetBatch = item["BatchNum"] != null ? System.Convert.ToInt32(item["BatchNum"].ToString()) : 0,
-                                OrderState = item["OrderState"] != null ? System.Convert.ToInt32(item["OrderState"].ToString()) : 0,
-                                OrderWeight = item["OrderWeight"] != null ? (decimal)double.Parse(item["OrderWeight"].ToString()) : decimal.Zero,
-                                FinishWeight = item["FinishWeight"] != null ? (decimal)double.Parse(item["FinishWeight"].ToString()) : decimal.Zero,
+                                Batch = !item.IsNull("TargetBatchNum") ? System.Convert.ToInt32(item["TargetBatchNum"].ToString()) : 0,
+                                TargetBatch = !item.IsNull("BatchNum") ? System.Convert.ToInt32(item["BatchNum"].ToString()) : 0,
+                                OrderState = !item.IsNull("OrderState") ? System.Convert.ToInt32(item["OrderState"].ToString()) : 0,
+                                OrderWeight = !item.IsNull("OrderWeight") ? (decimal)double.Parse(item["OrderWeight"].ToString()) : decimal.Zero,
+                                FinishWeight = !item.IsNull("FinishWeight") ? (decimal)double.Parse(item["FinishWeight"].ToString()) : decimal.Zero,
                                 LineNo = item["LineID"].ToString()
                             });
                             SerialNo++;
@@ -947,18 +948,19 @@ namespace ControllerLib.Business.Component
                         int setsigleType = 1;
 
                         // With several keys the log type is "Scan Bucket". With one key the handle
-                        // tells a nonzero bucket (4), a bucket reset to 0 (2) and a scan-OK write
-                        // (3) apart. Any other single key keeps handle 1.
+                        // tells a nonzero bucket (3), a bucket reset to 0 (1) and a scan-flag write
+                        // (2) apart, as the write-complete handler decodes them. Any other single
+                        // key keeps handle 1.
                         if (dicValue.Count > 1)
                         {
                             type = "Scan Bucket";
                             if (dicValue.ContainsKey("BucketNo"))
                             {
                                 // A write carrying more than one key gets the handle BucketNo +
-                                // 11, so bucket 5 gives 16 and bucket 0 gives 11. Single-key
-                                // writes use handles 1 to 4, which keeps the two kinds apart in
+                                // 10, so bucket 5 gives 15 and bucket 0 gives 10. Single-key
+                                // writes use handles 1 to 3, which keeps the two kinds apart in
                                 // the write-complete handler.
-                                setsigleType = 1 + dicValue["BucketNo"] + 10;
+                                setsigleType = dicValue["BucketNo"] + 10;
                             }
                             else
                             {
@@ -972,18 +974,18 @@ namespace ControllerLib.Business.Component
                                 if (dicValue["BucketNo"] > 0)
                                 {
                                     type = "Bucket：" + dicValue["BucketNo"];
-                                    setsigleType = 4;
+                                    setsigleType = 3;
                                 }
                                 else
                                 {
                                     type = "Bucket 0";
-                                    setsigleType = 2;
+                                    setsigleType = 1;
                                 }
                             }
                             else if (dicValue.ContainsKey("BarcodeScanningOK"))
                             {
                                 type = "Scan";
-                                setsigleType = 3;
+                                setsigleType = 2;
                             }
                         }
 

@@ -101,13 +101,13 @@ namespace ControllerLib.Business.Component
                         BucketOKFlag2.Add("BarcodeScanningOK", 0);
                         BarcodeCodeScanningWrite(BucketOKFlag2);
                     }
-                    else
+                    else if (Funtion != 3)
                     {
                         Dictionary<string, int> BucketOKFlag3 = new Dictionary<string, int>();
                         BucketOKFlag3.Add("BarcodeScanningOK", 1);
                         // Recovers the bucket number from the handle, for example handle 15 gives
-                        // bucket 5. Handle 3 also lands here on failure and writes bucket -7 with
-                        // the scan flag set.
+                        // bucket 5. A failed bucket-number write (handle 3) carries no bucket
+                        // number and is not retried.
                         BucketOKFlag3.Add("BucketNo", Funtion - 10);
                         BarcodeCodeScanningWrite(BucketOKFlag3);
                     }

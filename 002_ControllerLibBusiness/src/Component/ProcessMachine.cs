@@ -165,6 +165,7 @@ namespace ControllerLib.Business.Component
                     //远程排料
                     arrLog = new ArrayList();
                     arrLog.Add("密炼机工控执行自动排料判断，主磅远端");
+                    Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.FATAL, "Process");
 
                     // Only the first line's main scale is checked.
                     bool bl = ButtonDischargeJudge(MachineAttribute.Lines[0], true, false);

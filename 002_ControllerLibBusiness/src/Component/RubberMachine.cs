@@ -667,6 +667,7 @@ namespace ControllerLib.Business.Component
                 {
                     arrLog = new ArrayList();
                     arrLog.Add("密炼机叫胶料信号，胶料秤远端");
+                    Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.Custom, "Process");
                     if (RubberCall())
                     {
 

@@ -108,9 +108,14 @@ namespace MenuRole.Forms
                 }
                 // Only frames arriving while this form is the active finger-register screen are
                 // drawn; the raw frame is painted straight onto the picture box's device context
-                // at the sensor's own image size.
-                Int32 hdc = pictureBox1.CreateGraphics().GetHdc().ToInt32();
-                axZKFPEngX1.PrintImageAt(hdc, 0, 0, axZKFPEngX1.ImageWidth, axZKFPEngX1.ImageHeight);
+                // at the sensor's own image size, and the device context is released afterwards.
+                using (System.Drawing.Graphics graphics = pictureBox1.CreateGraphics())
+                {
+                    IntPtr hdcPtr = graphics.GetHdc();
+                    Int32 hdc = hdcPtr.ToInt32();
+                    axZKFPEngX1.PrintImageAt(hdc, 0, 0, axZKFPEngX1.ImageWidth, axZKFPEngX1.ImageHeight);
+                    graphics.ReleaseHdc(hdcPtr);
+                }
             }
             catch (Exception ex)
             {

@@ -29,6 +29,8 @@ namespace MenuRole.Forms
         private void InitializeComponent()
         {
             this.btnCancel = new System.Windows.Forms.Button();
+            this.btnFinger = new System.Windows.Forms.Button();
+            this.lstFinger = new System.Windows.Forms.ListBox();
             this.btnOK = new System.Windows.Forms.Button();
             this.chkIsValid = new System.Windows.Forms.CheckBox();
             this.lblUserName = new System.Windows.Forms.Label();
@@ -51,7 +53,7 @@ namespace MenuRole.Forms
             // 
             this.lblUserName.Location = new System.Drawing.Point(18, 22);
             this.lblUserName.Name = "lblUserName";
-            this.lblUserName.Size = new System.Drawing.Size(117, 12);
+            this.lblUserName.Size = new System.Drawing.Size(117, 20);
             this.lblUserName.Text = "用户名";
             this.lblUserName.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
@@ -66,7 +68,7 @@ namespace MenuRole.Forms
             // 
             this.lblUserNickName.Location = new System.Drawing.Point(18, 49);
             this.lblUserNickName.Name = "lblUserNickName";
-            this.lblUserNickName.Size = new System.Drawing.Size(117, 12);
+            this.lblUserNickName.Size = new System.Drawing.Size(117, 20);
             this.lblUserNickName.Text = "昵称";
             this.lblUserNickName.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
@@ -81,7 +83,7 @@ namespace MenuRole.Forms
             // 
             this.lblPassword.Location = new System.Drawing.Point(18, 76);
             this.lblPassword.Name = "lblPassword";
-            this.lblPassword.Size = new System.Drawing.Size(117, 12);
+            this.lblPassword.Size = new System.Drawing.Size(117, 20);
             this.lblPassword.Text = "密码";
             this.lblPassword.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
@@ -97,7 +99,7 @@ namespace MenuRole.Forms
             // 
             this.lblUserGroup.Location = new System.Drawing.Point(18, 103);
             this.lblUserGroup.Name = "lblUserGroup";
-            this.lblUserGroup.Size = new System.Drawing.Size(117, 12);
+            this.lblUserGroup.Size = new System.Drawing.Size(117, 20);
             this.lblUserGroup.Text = "角色";
             this.lblUserGroup.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
@@ -113,7 +115,7 @@ namespace MenuRole.Forms
             // 
             this.lblCardNo.Location = new System.Drawing.Point(18, 130);
             this.lblCardNo.Name = "lblCardNo";
-            this.lblCardNo.Size = new System.Drawing.Size(117, 12);
+            this.lblCardNo.Size = new System.Drawing.Size(117, 20);
             this.lblCardNo.Text = "卡号";
             this.lblCardNo.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
@@ -128,7 +130,7 @@ namespace MenuRole.Forms
             // 
             this.lblFaceNo.Location = new System.Drawing.Point(18, 157);
             this.lblFaceNo.Name = "lblFaceNo";
-            this.lblFaceNo.Size = new System.Drawing.Size(117, 12);
+            this.lblFaceNo.Size = new System.Drawing.Size(117, 20);
             this.lblFaceNo.Text = "人脸编号";
             this.lblFaceNo.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
@@ -143,7 +145,7 @@ namespace MenuRole.Forms
             // 
             this.lblNotes.Location = new System.Drawing.Point(18, 184);
             this.lblNotes.Name = "lblNotes";
-            this.lblNotes.Size = new System.Drawing.Size(117, 12);
+            this.lblNotes.Size = new System.Drawing.Size(117, 20);
             this.lblNotes.Text = "备注";
             this.lblNotes.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
@@ -166,9 +168,29 @@ namespace MenuRole.Forms
             this.chkIsValid.Text = "有效";
             this.chkIsValid.UseVisualStyleBackColor = true;
             // 
+            // btnFinger
+            // 
+            this.btnFinger.Location = new System.Drawing.Point(18, 232);
+            this.btnFinger.Name = "btnFinger";
+            this.btnFinger.Size = new System.Drawing.Size(117, 23);
+            this.btnFinger.TabIndex = 20;
+            this.btnFinger.Text = "指纹登记";
+            this.btnFinger.UseVisualStyleBackColor = true;
+            this.btnFinger.Visible = false;
+            this.btnFinger.Click += new System.EventHandler(this.btnFinger_Click);
+            // 
+            // lstFinger
+            // 
+            this.lstFinger.ItemHeight = 12;
+            this.lstFinger.Location = new System.Drawing.Point(142, 232);
+            this.lstFinger.Name = "lstFinger";
+            this.lstFinger.Size = new System.Drawing.Size(169, 52);
+            this.lstFinger.TabIndex = 21;
+            this.lstFinger.Visible = false;
+            // 
             // btnOK
             // 
-            this.btnOK.Location = new System.Drawing.Point(141, 237);
+            this.btnOK.Location = new System.Drawing.Point(141, 297);
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new System.Drawing.Size(75, 23);
             this.btnOK.TabIndex = 18;
@@ -179,7 +201,7 @@ namespace MenuRole.Forms
             // btnCancel
             // 
             this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.btnCancel.Location = new System.Drawing.Point(232, 237);
+            this.btnCancel.Location = new System.Drawing.Point(232, 297);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new System.Drawing.Size(75, 23);
             this.btnCancel.TabIndex = 19;
@@ -190,10 +212,12 @@ namespace MenuRole.Forms
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(357, 272);
+            this.ClientSize = new System.Drawing.Size(357, 332);
             this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.btnOK);
             this.Controls.Add(this.chkIsValid);
+            this.Controls.Add(this.btnFinger);
+            this.Controls.Add(this.lstFinger);
             this.Controls.Add(this.txtUserName);
             this.Controls.Add(this.lblUserName);
             this.Controls.Add(this.txtUserNickName);
@@ -224,6 +248,8 @@ namespace MenuRole.Forms
         private System.Windows.Forms.Button btnCancel;
         private System.Windows.Forms.Button btnOK;
         private System.Windows.Forms.CheckBox chkIsValid;
+        private System.Windows.Forms.Button btnFinger;
+        private System.Windows.Forms.ListBox lstFinger;
         private System.Windows.Forms.Label lblUserName;
         private System.Windows.Forms.TextBox txtUserName;
         private System.Windows.Forms.Label lblUserNickName;

@@ -75,8 +75,40 @@ namespace MenuRole.Forms
                         DataTable dt = b_Login.GetUserGroupByUserName(_UserMdl.UserName);
                         if (dt.Rows.Count > 0) _OldGroupNo = dt.Rows[0]["UserGroupNo"].ToString();
                         cbUserGroup.SelectedValue = _OldGroupNo;
+                        btnFinger.Visible = lstFinger.Visible = true;
+                        BindFinger();
                     }
                 }
+            }
+            catch (Exception ex)
+            {
+                Log.GetIns().WriteErrorLog(ex, Log.LogType.GUI_PROG);
+                MessageBox.Show(ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 用户已登记的指纹
+        /// </summary>
+        private void BindFinger()
+        {
+            lstFinger.Items.Clear();
+            foreach (DataRow row in b_Login.GetUserFingers(_UserMdl.UserName).Rows)
+            {
+                lstFinger.Items.Add(row["FingerFPID"] + " " + row["Notes"] + " " + row["CreateTime"]);
+            }
+        }
+
+        /// <summary>
+        /// 登记编辑中用户的指纹（用户编号即登录名）
+        /// </summary>
+        private void btnFinger_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                frm_FingerRegister ffr = new frm_FingerRegister(this.dicConfig, this.dicLanguages, _UserMdl.UserName, _UserMdl.UserName);
+                ffr.EAddUserFinger += BindFinger;
+                ffr.ShowDialog();
             }
             catch (Exception ex)
             {

@@ -57,6 +57,9 @@ namespace MenuRole.Forms
                 //加载翻译语言映射列表
                 LoadFormWordMapping();
                 SetLanguage();
+                //登录用户的按钮权限
+                if (authList == null && dicConfig != null && dicConfig.Count > 0 && dicLoginUser != null && dicLoginUser.ContainsKey("UserName"))
+                    authList = new Menu.MenuCommon().GetLoginAuthMenuList(new BLL.B_Menu(dicConfig).GetAuthorityMenu(dicLoginUser["UserName"]));
             }
             catch (Exception ex)
             {

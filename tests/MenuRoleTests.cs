@@ -1,0 +1,286 @@
+using ComponentParts;
+using MenuRole.Forms;
+using MenuRole.Model;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 用户、角色、菜单权限插件，按启动程序的方式组合并打开窗体
+    /// </summary>
+    public class MenuRoleTests
+    {
+        private static string XmlFile(string name)
+        {
+            return Path.Combine(MenuRole.Common.Mtd.AssemblyDirectory, "Xml", name);
+        }
+
+        private static void Click(object form, string item)
+        {
+            Support.Get<ToolStripMenuItem>(form, item).PerformClick();
+        }
+
+        private static DataGridViewRow Select(DataGridView grid, string userName)
+        {
+            DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().Single(r => r.Cells["UserName"].Value.ToString() == userName);
+            grid.ClearSelection();
+            row.Selected = true;
+            return row;
+        }
+
+        /// <summary>
+        /// 新增/编辑用户对话框：填写后确定
+        /// </summary>
+        private static System.Action<Form> UserDialog(string userName, string nickName, string password, string groupNo)
+        {
+            return d =>
+            {
+                if (!(d is frm_UserAUser)) return;
+                if (userName != null) Support.Get<TextBox>(d, "txtUserName").Text = userName;
+                Support.Get<TextBox>(d, "txtUserNickName").Text = nickName;
+                Support.Get<TextBox>(d, "txtPassword").Text = password;
+                Support.Get<ComboBox>(d, "cbUserGroup").SelectedValue = groupNo;
+                Support.Get<Button>(d, "btnOK").PerformClick();
+                d.Close();
+            };
+        }
+
+        [Fact]
+        public void FirstStartSeedsThePermissionTablesAndMenuDataReturnsTheTreeOfTheFeatures()
+        {
+            Start.Plugins plugins = Support.Compose("LanteBex");
+            Assert.Equal("sa", Support.Scalar("select UserGroupNo from t_SYS_UserGroupMapping where UserName = 'LanteBex'"));
+            Assert.Equal(3, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_User where UserName like 'level-%'")));
+            Assert.Equal(1, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_UserGroup where UserGroupNo = 'default' and IsDefault = 1")));
+            Assert.Equal("MI051301", Support.Scalar("select ParentAuthNo from t_SYS_UserGroupPermission where UserGroupNo = 'sa' and AuthNo = 'MI05130101'"));
+
+            List<MenuParamModel> menus = (List<MenuParamModel>)plugins.Action("MenuData").Action();
+            Assert.Equal(new[] { "MI051301", "MI051304", "MI051305", "MI051306" }, menus.Single(m => m.MenuNo == "M05").menuParamModels.Select(m => m.MenuNo));
+
+            // 只有系统配置打开的功能才有对应菜单：给菜单加一个风机供料（B）的菜单项
+            string menu = File.ReadAllText(XmlFile("menu.xml"));
+            try
+            {
+                File.WriteAllText(XmlFile("menu.xml"), menu.Replace("</Menus>", "<Item MenuNo=\"M09\" MenuText=\"风机\" Type=\"0\" Sort=\"9\" IsValid=\"1\" Features=\"B\" /></Menus>"));
+                Dictionary<string, string> fan = new Dictionary<string, string>(Support.Config) { ["FanSupplySystem"] = "Y" };
+                Assert.DoesNotContain(((List<MenuParamModel>)plugins.Action("MenuData").Action()), m => m.MenuNo == "M09");
+                Assert.Contains(((List<MenuParamModel>)new MenuRole.Menu.MenuData(fan).Action()), m => m.MenuNo == "M09");
+            }
+            finally
+            {
+                File.WriteAllText(XmlFile("menu.xml"), menu);
+            }
+        }
+
+        [Fact]
+        public void AddEditAndDeleteAUserAndResetItsPassword()
+        {
+            Start.Plugins plugins = Support.Compose("LanteBex");
+            Support.Execute("delete from t_SYS_User where UserName = 'op1'");
+            using (frm_User form = Support.Open<frm_User>(plugins, "MI051301"))
+            {
+                DataGridView grid = Support.Get<DataGridView>(form, "dgvUser");
+                List<string> messages = Support.Modal(() => Click(form, "tsmiUserAdd"), dialog: UserDialog("op1", "Operator 1", "pw1", "level-2"));
+                Assert.Equal(new[] { "新增成功" }, messages);
+                Assert.Equal(CryptionCommon.MD5("pw1"), Support.Scalar("select Password from t_SYS_User where UserName = 'op1'"));
+                Assert.Equal("level-2", Support.Scalar("select UserGroupNo from t_SYS_UserGroupMapping where UserName = 'op1'"));
+                Assert.True(Start.Program.CheckUser(Support.Config, "op1"));
+
+                Select(grid, "op1");
+                Support.Modal(() => Click(form, "tsmiUserEdit"), dialog: UserDialog(null, "Operator One", "", "level-3"));
+                Assert.Equal("Operator One", Support.Scalar("select UserNickName from t_SYS_User where UserName = 'op1'"));
+                Assert.Equal(CryptionCommon.MD5("pw1"), Support.Scalar("select Password from t_SYS_User where UserName = 'op1'"));
+                Assert.Equal("level-3", Support.Scalar("select UserGroupNo from t_SYS_UserGroupMapping where UserName = 'op1'"));
+
+                Select(grid, "op1");
+                Assert.Equal(new[] { "密码重设成功" }, Support.Modal(() => Click(form, "tsmiUserResetPwd")));
+                Assert.Equal(CryptionCommon.MD5("1234"), Support.Scalar("select Password from t_SYS_User where UserName = 'op1'"));
+
+                Select(grid, "op1");
+                Assert.Equal(new[] { "确定删除用户[op1]?", "删除成功" }, Support.Modal(() => Click(form, "tsmiUserDelete"), DialogResult.Yes));
+                Assert.Null(Support.Scalar("select id from t_SYS_User where UserName = 'op1'"));
+                Assert.Null(Support.Scalar("select id from t_SYS_UserGroupMapping where UserName = 'op1'"));
+                Assert.DoesNotContain(grid.Rows.Cast<DataGridViewRow>(), r => r.Cells["UserName"].Value.ToString() == "op1");
+            }
+        }
+
+        [Fact]
+        public void AnExistingUserNameOrRoleNumberAndTheLoggedInUserAreRefused()
+        {
+            Start.Plugins plugins = Support.Compose("level-3");
+            using (frm_User form = Support.Open<frm_User>(plugins, "MI051301"))
+            {
+                Assert.Equal(new[] { "该用户名已存在，请重新输入" }, Support.Modal(() => Click(form, "tsmiUserAdd"), dialog: UserDialog("level-1", "x", "pw", "level-1")));
+                Assert.Equal(1, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_User where UserName = 'level-1'")));
+
+                Select(Support.Get<DataGridView>(form, "dgvUser"), "level-3");
+                Assert.Equal(new[] { "[level-3]为当前登录用户，不允许删除！" }, Support.Modal(() => Click(form, "tsmiUserDelete"), DialogResult.Yes));
+                Assert.NotNull(Support.Scalar("select id from t_SYS_User where UserName = 'level-3'"));
+            }
+            using (frm_UserAGroup form = Support.Open<frm_UserAGroup>(plugins, "MI051305"))
+            {
+                Support.Get<TextBox>(form, "txtGroupNo").Text = "level-2";
+                Support.Get<TextBox>(form, "txtGroupNameText").Text = "x";
+                Assert.Equal(new[] { "该角色编号已存在，请重新输入" }, Support.Modal(() => Support.Get<Button>(form, "btnOK").PerformClick()));
+                Assert.Equal("level-2", Support.Scalar("select UserGroupNameText from t_SYS_UserGroup where UserGroupNo = 'level-2'"));
+            }
+        }
+
+        [Fact]
+        public void CreateAndEditARole()
+        {
+            Start.Plugins plugins = Support.Compose("LanteBex");
+            Support.Execute("insert into t_SYS_UserGroupPermission (UserGroupNo, AuthNo, ParentAuthNo, AuthType, IsDisplay, IsEnable) values ('default', 'MI051301', 'M05', 1, '1', '1')");
+            using (frm_UserAGroup form = Support.Open<frm_UserAGroup>(plugins, "MI051305"))
+            {
+                Support.Get<TextBox>(form, "txtGroupNo").Text = "shift-a";
+                Support.Get<TextBox>(form, "txtGroupNameText").Text = "早班";
+                Assert.Equal(new[] { "新增成功" }, Support.Modal(() => Support.Get<Button>(form, "btnOK").PerformClick()));
+            }
+            Assert.Equal("早班", Support.Scalar("select UserGroupNameText from t_SYS_UserGroup where UserGroupNo = 'shift-a'"));
+            // 新角色带有默认角色的权限
+            Assert.Equal("M05", Support.Scalar("select ParentAuthNo from t_SYS_UserGroupPermission where UserGroupNo = 'shift-a' and AuthNo = 'MI051301'"));
+
+            UserGroupModel role = new UserGroupModel() { GroupNo = "shift-a", GroupName = "shift-a", GroupNameText = "早班", IsValid = 1 };
+            using (frm_UserAGroup form = new frm_UserAGroup(Support.Config, Start.Program.ReadLanguages(), role))
+            {
+                form.Show();
+                Assert.True(Support.Get<TextBox>(form, "txtGroupNo").ReadOnly);
+                Support.Get<TextBox>(form, "txtGroupNameText").Text = "白班";
+                Support.Get<CheckBox>(form, "chkIsValid").Checked = false;
+                Assert.Equal(new[] { "编辑成功" }, Support.Modal(() => Support.Get<Button>(form, "btnOK").PerformClick()));
+            }
+            Assert.Equal("白班", Support.Scalar("select UserGroupNameText from t_SYS_UserGroup where UserGroupNo = 'shift-a'"));
+            Assert.Equal(false, Support.Scalar("select IsValid from t_SYS_UserGroup where UserGroupNo = 'shift-a'"));
+        }
+
+        [Fact]
+        public void TickAndUntickAMenuAndAFunctionItemOfARole()
+        {
+            Start.Plugins plugins = Support.Compose("LanteBex");
+            using (frm_GroupAuthUser form = Support.Open<frm_GroupAuthUser>(plugins, "MI051304"))
+            {
+                TreeView menus = Support.Get<TreeView>(form, "atMenu");
+                TreeView functions = Support.Get<TreeView>(form, "tvAuth");
+                Support.Get<ComboBox>(form, "cbRoles").SelectedValue = "level-1";
+                TreeNodeModel Node(TreeView tree, string menuNo) => (TreeNodeModel)tree.Nodes.Find(menuNo, true).Single();
+                string Display(string authNo) => (string)Support.Scalar("select IsDisplay from t_SYS_UserGroupPermission where UserGroupNo = 'level-1' and AuthNo = @a", "@a", authNo);
+
+                Assert.False(Node(menus, "MI051306").Checked);
+                Node(menus, "MI051306").Checked = true;
+                Assert.Equal("1", Display("MI051306"));
+                Assert.True(Node(menus, "MI051306").Checked);
+
+                menus.SelectedNode = Node(menus, "MI051301");
+                Assert.False(Node(functions, "MI05130103").Checked);
+                Node(functions, "MI05130103").Checked = true;
+                Assert.Equal("1", Display("MI05130103"));
+                Assert.Equal("MI051301", Support.Scalar("select ParentAuthNo from t_SYS_UserGroupPermission where UserGroupNo = 'level-1' and AuthNo = 'MI05130103'"));
+                Assert.True(Node(functions, "MI05130103").Checked);
+                Node(functions, "MI05130103").Checked = false;
+                Assert.Null(Display("MI05130103"));
+
+                // 取消菜单时其下的功能项一并取消
+                Node(functions, "MI05130101").Checked = true;
+                Node(menus, "MI051301").Checked = false;
+                Assert.Null(Display("MI051301"));
+                Assert.Null(Display("MI05130101"));
+                Assert.False(Node(menus, "MI051301").Checked);
+            }
+        }
+
+        [Fact]
+        public void ArchiveTheRoleToMenuAuthXml()
+        {
+            string menuAuth = File.ReadAllText(XmlFile("menuAuth.xml"));
+            try
+            {
+                Start.Plugins plugins = Support.Compose("LanteBex");
+                using (frm_GroupAuthUser form = Support.Open<frm_GroupAuthUser>(plugins, "MI051304"))
+                {
+                    Support.Get<ComboBox>(form, "cbRoles").SelectedValue = "level-2";
+                    Assert.Equal(new[] { "存档成功" }, Support.Modal(() => Support.Get<Button>(form, "btnSaveXml").PerformClick()));
+                }
+                XElement role = XDocument.Load(XmlFile("menuAuth.xml")).Root.Elements().Single(r => (string)r.Attribute("Name") == "level-2");
+                HashSet<string> archived = new HashSet<string>(role.Descendants().Select(r => (string)r.Attribute("MenuNo")));
+                HashSet<string> granted = new HashSet<string>(Support.Db.ExecuteDataTable("select AuthNo from t_SYS_UserGroupPermission where UserGroupNo = 'level-2' and IsDisplay = '1'").AsEnumerable().Select(r => r.Field<string>("AuthNo")));
+                Assert.Equal(granted, archived);
+            }
+            finally
+            {
+                File.WriteAllText(XmlFile("menuAuth.xml"), menuAuth);
+            }
+        }
+
+        [Fact]
+        public void FactoryResetReseedsUsersRolesAndPermissions()
+        {
+            Start.Plugins plugins = Support.Compose("LanteBex");
+            Support.Execute("insert into t_SYS_User (UserNo, UserName, Password, IsValid) values ('temp', 'temp', '', 1)");
+            Support.Execute("update t_SYS_UserGroupPermission set IsEnable = '0' where UserGroupNo = 'level-3'");
+            using (Form form = Support.Open<Form>(plugins, "MI051306"))
+            {
+                Assert.Equal(new[] { "恢复出厂设置成功" }, Support.Modal(() => Support.Get<Button>(form, "btnReset").PerformClick()));
+            }
+            Assert.Null(Support.Scalar("select id from t_SYS_User where UserName = 'temp'"));
+            Assert.NotNull(Support.Scalar("select id from t_SYS_User where UserName = 'LanteBex'"));
+            Assert.Equal(0, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_UserGroupPermission where IsEnable = '0'")));
+            Assert.Equal("1", Support.Scalar("select IsEnable from t_SYS_UserGroupPermission where UserGroupNo = 'level-3' and AuthNo = 'MI051306'"));
+        }
+
+        [Fact]
+        public void TheFormsAreTranslatedToTheConfiguredLanguage()
+        {
+            Dictionary<string, string> english = new Dictionary<string, string>(Support.Config) { ["Language"] = "2" };
+            using (frm_User form = Support.Open<frm_User>(Support.Compose("LanteBex", english), "MI051301"))
+            {
+                Assert.Equal("Users", form.Text);
+                Assert.Equal("Add", Support.Get<ToolStripMenuItem>(form, "tsmiUserAdd").Text);
+                Assert.Equal("Login name", Support.Get<DataGridView>(form, "dgvUser").Columns["UserName"].HeaderText);
+            }
+            using (frm_User form = Support.Open<frm_User>(Support.Compose("LanteBex"), "MI051301"))
+            {
+                Assert.Equal("新增", Support.Get<ToolStripMenuItem>(form, "tsmiUserAdd").Text);
+            }
+        }
+
+        [Fact]
+        public void GetAuthListGivesTheEnabledButtonsOfTheLoggedInUser()
+        {
+            Start.Plugins plugins = Support.Compose("LanteBex");
+            using (frm_User form = Support.Open<frm_User>(plugins, "MI051301"))
+            {
+                Assert.Equal(new[] { "Add", "Edit", "Delete", "ResetPwd" }, form.GetAuthList("MI051301"));
+            }
+            using (frm_User form = Support.Open<frm_User>(Support.Compose("level-1"), "MI051301"))
+            {
+                Assert.Empty(form.GetAuthList("MI051301"));
+            }
+        }
+
+        [Fact]
+        public void SetDecimalDigitFormatsTheDecimalColumnsOfAGrid()
+        {
+            Dictionary<string, string> config = new Dictionary<string, string>(Support.Config) { ["DecimalDigit"] = "2-2-2-3" };
+            using (frm_User form = Support.Open<frm_User>(Support.Compose("LanteBex", config), "MI051301"))
+            {
+                DataTable table = new DataTable();
+                table.Columns.Add("Weight", typeof(decimal));
+                table.Columns.Add("Name", typeof(string));
+                DataGridView grid = new DataGridView() { DataSource = table };
+                Panel panel = new Panel();
+                panel.Controls.Add(grid);
+                form.Controls.Add(panel);
+                form.SetDecimalDigit(panel);
+                Assert.Equal("N3", grid.Columns["Weight"].DefaultCellStyle.Format);
+                Assert.Equal("", grid.Columns["Name"].DefaultCellStyle.Format);
+            }
+        }
+    }
+}
