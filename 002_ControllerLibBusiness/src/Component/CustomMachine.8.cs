@@ -629,6 +629,7 @@ namespace ControllerLib.Business.Component
         {
             try
             {
+                if (TanksRealTime == null) TanksRealTime = new TanksNotify();
                 using (BackgroundWorker bw = new BackgroundWorker())
                 {
                     bw.DoWork += (send, args) =>

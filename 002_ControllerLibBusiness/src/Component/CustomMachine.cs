@@ -448,6 +448,7 @@ namespace ControllerLib.Business.Component
                 InitAlarmSubscription();
                 UpdateWorkOrderSchedule();//工单队列
                 UpdateBucketStockList(); //投账状态
+                InitLoadBarcodeScan(); //扫码防呆
                 // A new control thread starts on each connect; earlier threads are not stopped
                 // here.
                 threadControl = new Thread(ControlThread);
