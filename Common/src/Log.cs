@@ -29,7 +29,7 @@ namespace Common
         /// <summary>
         /// 日志根目录
         /// </summary>
-        public static string LogDirectory { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
+        private static readonly string LogDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
 
         public void WriteErrorLog(Exception ex)
         {

@@ -21,8 +21,7 @@ namespace Common
                     PropertyInfo pi = typeof(T).GetProperty(column.ColumnName);
                     if (pi != null && pi.CanWrite && row[column] != DBNull.Value)
                     {
-                        Type type = Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType;
-                        pi.SetValue(t, type.IsEnum ? System.Enum.ToObject(type, row[column]) : System.Convert.ChangeType(row[column], type), null);
+                        pi.SetValue(t, System.Convert.ChangeType(row[column], pi.PropertyType), null);
                     }
                 }
                 list.Add(t);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -12,14 +11,6 @@ namespace ControllerLib.Business.Model
     public class AsyncObservableCollection<T> : ObservableCollection<T>
     {
         private readonly SynchronizationContext context = SynchronizationContext.Current;
-
-        public AsyncObservableCollection()
-        {
-        }
-
-        public AsyncObservableCollection(IEnumerable<T> list) : base(list)
-        {
-        }
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
