@@ -30,8 +30,8 @@ namespace Tests
                         byte[] data = Encoding.ASCII.GetBytes(barcode + "\r");
                         module.GetStream().Write(data, 0, data.Length);
                     };
-                    Support.Execute("update t_MFG_MaterialBarcode set BookTime = null, BucketNo = null where Barcode = 'BC-M001-0001'");
-                    Support.Execute("update t_MFG_Bucket set Qty = 500 where BucketNo = 'B101'");
+                    Support.Execute("update t_MFG_MaterialBarcode set BookTime = null, BucketNo = null where Barcode = @s0", "@s0", "BC-M001-0001");
+                    Support.Execute("update t_MFG_Bucket set Qty = 500 where BucketNo = @s0", "@s0", "B101");
 
                     // 没有打开的桶盖：告诉 PLC 物料所在的桶，2 秒后复位扫码完成、8 秒后复位桶号
                     scan("BC-M001-0001");
@@ -45,7 +45,7 @@ namespace Tests
                     Assert.True(Support.Wait(() => m.TanksRealTime.TankNotify_N101.BucketLock));
                     scan("BC-M001-0001");
                     Assert.True(Plc.Wait(Plc.Machine, "Scan.BucketNo", 1));
-                    Assert.True(Support.Wait(() => Support.Scalar("select BucketNo from t_MFG_MaterialBarcode where Barcode = 'BC-M001-0001' and op1 = 'LanteBex'") as string == "B101"));
+                    Assert.True(Support.Wait(() => Support.Scalar("select BucketNo from t_MFG_MaterialBarcode where Barcode = @s0 and op1 = @s1", "@s0", "BC-M001-0001", "@s1", "LanteBex") as string == "B101"));
                     Assert.True(Support.Wait(() => m.TanksRealTime.TankNotify_N101.BucketStock == "525"));
                     Plc.Set(Plc.Machine, "Bucket.101", false);
 

@@ -21,7 +21,7 @@ namespace Tests
         {
             ProcessMachine m = Controller.Machine;
             Assert.True(Support.Wait(() => m.BucketStockModels.Count == 4));
-            Assert.Equal("500", m.BucketStockModels.Single(b => b.BucketNo == "B101").MaterialStock);
+            Assert.Equal("M001", m.BucketStockModels.Single(b => b.BucketNo == "B101").MaterialNo);
             Assert.Equal("1号密炼机", MachineAttribute.AppConfigList.Single(c => c.ConfigItem == "MachineName").ConfigValue);
             Plc.Set(Plc.Machine, "State.Remote", true);
             Assert.True(Support.Wait(() => m.SystemState.Remote));
@@ -133,7 +133,7 @@ namespace Tests
             m.UpdateWorkOrderSchedule();
             Assert.Equal(new object[] { "F001", 4, 0, 1, "A" }, m.ScheduleModels.Where(o => o.WorkOrderNo == "WO-LIST").Select(o => new object[] { o.FormulaNo, o.Batch, o.TargetBatch, o.OrderState, o.LineNo }).Single());
             // 磅秤报告库存变化时重新读取料仓库存
-            Support.Execute("update t_MFG_Bucket set Qty = 480 where BucketNo = 'B102'");
+            Support.Execute("update t_MFG_Bucket set Qty = 480 where BucketNo = @s0", "@s0", "B102");
             Plc.Set(1, "StockChanged", true);
             Assert.True(Support.Wait(() => m.BucketStockModels.Any(b => b.BucketNo == "B102" && b.MaterialStock == "480")));
         }

@@ -14,8 +14,8 @@ namespace Tests
         public void EnrolAFingerForTheEditedUserAndRecogniseItAgain()
         {
             Start.Plugins plugins = Support.Compose("LanteBex");
-            Support.Execute("delete from t_SYS_UserFinger where FingerFPID = 900 or FingerTemplate = 'finger-new'");
-            Support.Execute("insert into t_SYS_UserFinger (UserNo, FingerFPID, FingerTemplate, Notes, CreateTime) values ('level-1', 900, 'finger-stored', '', getdate())");
+            Support.Execute("delete from t_SYS_UserFinger where FingerFPID = 900 or FingerTemplate = @s0", "@s0", "finger-new");
+            Support.Execute("insert into t_SYS_UserFinger (UserNo, FingerFPID, FingerTemplate, Notes, CreateTime) values (@s0, 900, @s1, @s2, getdate())", "@s0", "level-1", "@s1", "finger-stored", "@s2", "");
             MenuRole.Model.UserModel user = new MenuRole.Model.UserModel() { UserName = "level-2", UserNickName = "level-2", Notes = "", IsValid = 1, CardNo = "", FaceNo = "" };
             using (frm_UserAUser dialog = new frm_UserAUser(Support.Config, plugins.Languages, user))
             {
@@ -47,12 +47,12 @@ namespace Tests
                     Assert.Equal("当前指纹质量不合格", message.Text);
                     reader.Press("finger-new", 0);
                     Assert.Equal("登记成功", string.Join("|", Support.Modal(() => reader.Press("finger-new", 0))));
-                    object fpid = Support.Scalar("select FingerFPID from t_SYS_UserFinger where FingerTemplate = 'finger-new'");
+                    object fpid = Support.Scalar("select FingerFPID from t_SYS_UserFinger where FingerTemplate = @s0", "@s0", "finger-new");
                     Assert.Equal("当前指纹已登记,用户编号[level-2],指纹编号[" + fpid + "]", enrol("finger-new"));
                     Assert.Equal("当前指纹已登记,用户编号[level-1],指纹编号[900]", enrol("finger-stored"));
                     f.Close();
                 });
-                Assert.Equal("level-2", Support.Scalar("select UserNo from t_SYS_UserFinger where FingerTemplate = 'finger-new'"));
+                Assert.Equal("level-2", Support.Scalar("select UserNo from t_SYS_UserFinger where FingerTemplate = @s0", "@s0", "finger-new"));
                 Assert.Equal(before + 1, fingers.Items.Count);
             }
         }

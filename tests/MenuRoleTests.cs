@@ -3,6 +3,7 @@ using MenuRole.Forms;
 using MenuRole.Model;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -55,10 +56,10 @@ namespace Tests
         public void FirstStartSeedsThePermissionTablesAndMenuDataReturnsTheTreeOfTheFeatures()
         {
             Start.Plugins plugins = Support.Compose("LanteBex");
-            Assert.Equal("sa", Support.Scalar("select UserGroupNo from t_SYS_UserGroupMapping where UserName = 'LanteBex'"));
-            Assert.Equal(3, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_User where UserName like 'level-%'")));
-            Assert.Equal(1, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_UserGroup where UserGroupNo = 'default' and IsDefault = 1")));
-            Assert.Equal("MI051301", Support.Scalar("select ParentAuthNo from t_SYS_UserGroupPermission where UserGroupNo = 'sa' and AuthNo = 'MI05130101'"));
+            Assert.Equal("sa", Support.Scalar("select UserGroupNo from t_SYS_UserGroupMapping where UserName = @s0", "@s0", "LanteBex"));
+            Assert.Equal(3, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_User where UserName like @s0", "@s0", "level-%")));
+            Assert.Equal(1, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_UserGroup where UserGroupNo = @s0 and IsDefault = 1", "@s0", "default")));
+            Assert.Equal("MI051301", Support.Scalar("select ParentAuthNo from t_SYS_UserGroupPermission where UserGroupNo = @s0 and AuthNo = @s1", "@s0", "sa", "@s1", "MI05130101"));
 
             List<MenuParamModel> menus = (List<MenuParamModel>)plugins.Action("MenuData").Action();
             Assert.Equal(new[] { "MI051301", "MI051304", "MI051305", "MI051306" }, menus.Single(m => m.MenuNo == "M05").menuParamModels.Select(m => m.MenuNo));
@@ -82,30 +83,30 @@ namespace Tests
         public void AddEditAndDeleteAUserAndResetItsPassword()
         {
             Start.Plugins plugins = Support.Compose("LanteBex");
-            Support.Execute("delete from t_SYS_User where UserName = 'op1'");
+            Support.Execute("delete from t_SYS_User where UserName = @s0", "@s0", "op1");
             using (frm_User form = Support.Open<frm_User>(plugins, "MI051301"))
             {
                 DataGridView grid = Support.Get<DataGridView>(form, "dgvUser");
                 List<string> messages = Support.Modal(() => Click(form, "tsmiUserAdd"), dialog: UserDialog("op1", "Operator 1", "pw1", "level-2"));
                 Assert.Equal(new[] { "新增成功" }, messages);
-                Assert.Equal(CryptionCommon.MD5("pw1"), Support.Scalar("select Password from t_SYS_User where UserName = 'op1'"));
-                Assert.Equal("level-2", Support.Scalar("select UserGroupNo from t_SYS_UserGroupMapping where UserName = 'op1'"));
+                Assert.Equal(CryptionCommon.MD5("pw1"), Support.Scalar("select Password from t_SYS_User where UserName = @s0", "@s0", "op1"));
+                Assert.Equal("level-2", Support.Scalar("select UserGroupNo from t_SYS_UserGroupMapping where UserName = @s0", "@s0", "op1"));
                 Assert.True(Start.Program.CheckUser(Support.Config, "op1"));
 
                 Select(grid, "op1");
                 Support.Modal(() => Click(form, "tsmiUserEdit"), dialog: UserDialog(null, "Operator One", "", "level-3"));
-                Assert.Equal("Operator One", Support.Scalar("select UserNickName from t_SYS_User where UserName = 'op1'"));
-                Assert.Equal(CryptionCommon.MD5("pw1"), Support.Scalar("select Password from t_SYS_User where UserName = 'op1'"));
-                Assert.Equal("level-3", Support.Scalar("select UserGroupNo from t_SYS_UserGroupMapping where UserName = 'op1'"));
+                Assert.Equal("Operator One", Support.Scalar("select UserNickName from t_SYS_User where UserName = @s0", "@s0", "op1"));
+                Assert.Equal(CryptionCommon.MD5("pw1"), Support.Scalar("select Password from t_SYS_User where UserName = @s0", "@s0", "op1"));
+                Assert.Equal("level-3", Support.Scalar("select UserGroupNo from t_SYS_UserGroupMapping where UserName = @s0", "@s0", "op1"));
 
                 Select(grid, "op1");
                 Assert.Equal(new[] { "密码重设成功" }, Support.Modal(() => Click(form, "tsmiUserResetPwd")));
-                Assert.Equal(CryptionCommon.MD5("1234"), Support.Scalar("select Password from t_SYS_User where UserName = 'op1'"));
+                Assert.Equal(CryptionCommon.MD5("1234"), Support.Scalar("select Password from t_SYS_User where UserName = @s0", "@s0", "op1"));
 
                 Select(grid, "op1");
                 Assert.Equal(new[] { "确定删除用户[op1]?", "删除成功" }, Support.Modal(() => Click(form, "tsmiUserDelete"), DialogResult.Yes));
-                Assert.Null(Support.Scalar("select id from t_SYS_User where UserName = 'op1'"));
-                Assert.Null(Support.Scalar("select id from t_SYS_UserGroupMapping where UserName = 'op1'"));
+                Assert.Null(Support.Scalar("select id from t_SYS_User where UserName = @s0", "@s0", "op1"));
+                Assert.Null(Support.Scalar("select id from t_SYS_UserGroupMapping where UserName = @s0", "@s0", "op1"));
                 Assert.DoesNotContain(grid.Rows.Cast<DataGridViewRow>(), r => r.Cells["UserName"].Value.ToString() == "op1");
             }
         }
@@ -117,18 +118,18 @@ namespace Tests
             using (frm_User form = Support.Open<frm_User>(plugins, "MI051301"))
             {
                 Assert.Equal(new[] { "该用户名已存在，请重新输入" }, Support.Modal(() => Click(form, "tsmiUserAdd"), dialog: UserDialog("level-1", "x", "pw", "level-1")));
-                Assert.Equal(1, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_User where UserName = 'level-1'")));
+                Assert.Equal(1, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_User where UserName = @s0", "@s0", "level-1")));
 
                 Select(Support.Get<DataGridView>(form, "dgvUser"), "level-3");
                 Assert.Equal(new[] { "[level-3]为当前登录用户，不允许删除！" }, Support.Modal(() => Click(form, "tsmiUserDelete"), DialogResult.Yes));
-                Assert.NotNull(Support.Scalar("select id from t_SYS_User where UserName = 'level-3'"));
+                Assert.NotNull(Support.Scalar("select id from t_SYS_User where UserName = @s0", "@s0", "level-3"));
             }
             using (frm_UserAGroup form = Support.Open<frm_UserAGroup>(plugins, "MI051305"))
             {
                 Support.Get<TextBox>(form, "txtGroupNo").Text = "level-2";
                 Support.Get<TextBox>(form, "txtGroupNameText").Text = "x";
                 Assert.Equal(new[] { "该角色编号已存在，请重新输入" }, Support.Modal(() => Support.Get<Button>(form, "btnOK").PerformClick()));
-                Assert.Equal("level-2", Support.Scalar("select UserGroupNameText from t_SYS_UserGroup where UserGroupNo = 'level-2'"));
+                Assert.Equal("level-2", Support.Scalar("select UserGroupNameText from t_SYS_UserGroup where UserGroupNo = @s0", "@s0", "level-2"));
             }
         }
 
@@ -136,16 +137,16 @@ namespace Tests
         public void CreateAndEditARole()
         {
             Start.Plugins plugins = Support.Compose("LanteBex");
-            Support.Execute("insert into t_SYS_UserGroupPermission (UserGroupNo, AuthNo, ParentAuthNo, AuthType, IsDisplay, IsEnable) values ('default', 'MI051301', 'M05', 1, '1', '1')");
+            Support.Execute("insert into t_SYS_UserGroupPermission (UserGroupNo, AuthNo, ParentAuthNo, AuthType, IsDisplay, IsEnable) values (@s0, @s1, @s2, 1, @s3, @s4)", "@s0", "default", "@s1", "MI051301", "@s2", "M05", "@s3", "1", "@s4", "1");
             using (frm_UserAGroup form = Support.Open<frm_UserAGroup>(plugins, "MI051305"))
             {
                 Support.Get<TextBox>(form, "txtGroupNo").Text = "shift-a";
                 Support.Get<TextBox>(form, "txtGroupNameText").Text = "早班";
                 Assert.Equal(new[] { "新增成功" }, Support.Modal(() => Support.Get<Button>(form, "btnOK").PerformClick()));
             }
-            Assert.Equal("早班", Support.Scalar("select UserGroupNameText from t_SYS_UserGroup where UserGroupNo = 'shift-a'"));
+            Assert.Equal("早班", Support.Scalar("select UserGroupNameText from t_SYS_UserGroup where UserGroupNo = @s0", "@s0", "shift-a"));
             // 新角色带有默认角色的权限
-            Assert.Equal("M05", Support.Scalar("select ParentAuthNo from t_SYS_UserGroupPermission where UserGroupNo = 'shift-a' and AuthNo = 'MI051301'"));
+            Assert.Equal("M05", Support.Scalar("select ParentAuthNo from t_SYS_UserGroupPermission where UserGroupNo = @s0 and AuthNo = @s1", "@s0", "shift-a", "@s1", "MI051301"));
 
             UserGroupModel role = new UserGroupModel() { GroupNo = "shift-a", GroupName = "shift-a", GroupNameText = "早班", IsValid = 1 };
             using (frm_UserAGroup form = new frm_UserAGroup(Support.Config, Start.Program.ReadLanguages(), role))
@@ -156,8 +157,8 @@ namespace Tests
                 Support.Get<CheckBox>(form, "chkIsValid").Checked = false;
                 Assert.Equal(new[] { "编辑成功" }, Support.Modal(() => Support.Get<Button>(form, "btnOK").PerformClick()));
             }
-            Assert.Equal("白班", Support.Scalar("select UserGroupNameText from t_SYS_UserGroup where UserGroupNo = 'shift-a'"));
-            Assert.Equal(false, Support.Scalar("select IsValid from t_SYS_UserGroup where UserGroupNo = 'shift-a'"));
+            Assert.Equal("白班", Support.Scalar("select UserGroupNameText from t_SYS_UserGroup where UserGroupNo = @s0", "@s0", "shift-a"));
+            Assert.Equal(false, Support.Scalar("select IsValid from t_SYS_UserGroup where UserGroupNo = @s0", "@s0", "shift-a"));
         }
 
         [Fact]
@@ -170,7 +171,7 @@ namespace Tests
                 TreeView functions = Support.Get<TreeView>(form, "tvAuth");
                 Support.Get<ComboBox>(form, "cbRoles").SelectedValue = "level-1";
                 TreeNodeModel Node(TreeView tree, string menuNo) => (TreeNodeModel)tree.Nodes.Find(menuNo, true).Single();
-                string Display(string authNo) => (string)Support.Scalar("select IsDisplay from t_SYS_UserGroupPermission where UserGroupNo = 'level-1' and AuthNo = @a", "@a", authNo);
+                string Display(string authNo) => (string)Support.Scalar("select IsDisplay from t_SYS_UserGroupPermission where UserGroupNo = @s0 and AuthNo = @a", "@s0", "level-1", "@a", authNo);
 
                 Assert.False(Node(menus, "MI051306").Checked);
                 Node(menus, "MI051306").Checked = true;
@@ -181,7 +182,7 @@ namespace Tests
                 Assert.False(Node(functions, "MI05130103").Checked);
                 Node(functions, "MI05130103").Checked = true;
                 Assert.Equal("1", Display("MI05130103"));
-                Assert.Equal("MI051301", Support.Scalar("select ParentAuthNo from t_SYS_UserGroupPermission where UserGroupNo = 'level-1' and AuthNo = 'MI05130103'"));
+                Assert.Equal("MI051301", Support.Scalar("select ParentAuthNo from t_SYS_UserGroupPermission where UserGroupNo = @s0 and AuthNo = @s1", "@s0", "level-1", "@s1", "MI05130103"));
                 Assert.True(Node(functions, "MI05130103").Checked);
                 Node(functions, "MI05130103").Checked = false;
                 Assert.Null(Display("MI05130103"));
@@ -209,7 +210,7 @@ namespace Tests
                 }
                 XElement role = XDocument.Load(XmlFile("menuAuth.xml")).Root.Elements().Single(r => (string)r.Attribute("Name") == "level-2");
                 HashSet<string> archived = new HashSet<string>(role.Descendants().Select(r => (string)r.Attribute("MenuNo")));
-                HashSet<string> granted = new HashSet<string>(Support.Db.ExecuteDataTable("select AuthNo from t_SYS_UserGroupPermission where UserGroupNo = 'level-2' and IsDisplay = '1'").AsEnumerable().Select(r => r.Field<string>("AuthNo")));
+                HashSet<string> granted = new HashSet<string>(Support.Db.ExecuteDataTable("select AuthNo from t_SYS_UserGroupPermission where UserGroupNo = @g and IsDisplay = @d", new SqlParameter("@g", "level-2"), new SqlParameter("@d", "1")).AsEnumerable().Select(r => r.Field<string>("AuthNo")));
                 Assert.Equal(granted, archived);
             }
             finally
@@ -222,16 +223,16 @@ namespace Tests
         public void FactoryResetReseedsUsersRolesAndPermissions()
         {
             Start.Plugins plugins = Support.Compose("LanteBex");
-            Support.Execute("insert into t_SYS_User (UserNo, UserName, Password, IsValid) values ('temp', 'temp', '', 1)");
-            Support.Execute("update t_SYS_UserGroupPermission set IsEnable = '0' where UserGroupNo = 'level-3'");
+            Support.Execute("insert into t_SYS_User (UserNo, UserName, Password, IsValid) values (@s0, @s1, @s2, 1)", "@s0", "temp", "@s1", "temp", "@s2", "");
+            Support.Execute("update t_SYS_UserGroupPermission set IsEnable = @s0 where UserGroupNo = @s1", "@s0", "0", "@s1", "level-3");
             using (Form form = Support.Open<Form>(plugins, "MI051306"))
             {
                 Assert.Equal(new[] { "恢复出厂设置成功" }, Support.Modal(() => Support.Get<Button>(form, "btnReset").PerformClick()));
             }
-            Assert.Null(Support.Scalar("select id from t_SYS_User where UserName = 'temp'"));
-            Assert.NotNull(Support.Scalar("select id from t_SYS_User where UserName = 'LanteBex'"));
-            Assert.Equal(0, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_UserGroupPermission where IsEnable = '0'")));
-            Assert.Equal("1", Support.Scalar("select IsEnable from t_SYS_UserGroupPermission where UserGroupNo = 'level-3' and AuthNo = 'MI051306'"));
+            Assert.Null(Support.Scalar("select id from t_SYS_User where UserName = @s0", "@s0", "temp"));
+            Assert.NotNull(Support.Scalar("select id from t_SYS_User where UserName = @s0", "@s0", "LanteBex"));
+            Assert.Equal(0, System.Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_UserGroupPermission where IsEnable = @s0", "@s0", "0")));
+            Assert.Equal("1", Support.Scalar("select IsEnable from t_SYS_UserGroupPermission where UserGroupNo = @s0 and AuthNo = @s1", "@s0", "level-3", "@s1", "MI051306"));
         }
 
         [Fact]

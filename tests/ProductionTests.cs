@@ -80,7 +80,7 @@ namespace Tests
             Controller.Batch(m);
             Assert.True(Support.Wait(() => 1.Equals(Order("BatchNum", "WO-RECORD"))));
             Assert.Equal(2, Order("OrderState", "WO-RECORD"));
-            Assert.Equal(1, Convert.ToInt32(Support.Scalar("select count(*) from t_MFG_WeighingRecord where WorkOrderNo = 'WO-RECORD' and Batch = 1 and IsValid = 1")));
+            Assert.Equal(1, Convert.ToInt32(Support.Scalar("select count(*) from t_MFG_WeighingRecord where WorkOrderNo = @s0 and Batch = 1 and IsValid = 1", "@s0", "WO-RECORD")));
             DataTable report = new D_Rpt_WeighingRecord(Support.Config["connstring"], Support.Config["DBIP"]).GetProductionStatistics(DateTime.Today, DateTime.Today);
             Assert.True((int)report.AsEnumerable().Single(r => (string)r["FormulaCode"] == "F001")["TotalBatch"] >= 1);
         }
@@ -171,12 +171,12 @@ namespace Tests
         [Fact]
         public void TheRubberScaleWeighsMaterialByMaterialAndTheConveyorHandsTheSectionOn()
         {
-            if (Support.Scalar("select GUID from t_MFG_Formula where GUID = 'F-RUB'") == null)
+            if (Support.Scalar("select GUID from t_MFG_Formula where GUID = @s0", "@s0", "F-RUB") == null)
             {
-                Support.Execute("insert into t_MFG_Formula (GUID, FormulaCode, FormulaName) values ('F-RUB', 'FR1', N'胶料配方')");
+                Support.Execute("insert into t_MFG_Formula (GUID, FormulaCode, FormulaName) values (@s0, @s1, @s2)", "@s0", "F-RUB", "@s1", "FR1", "@s2", "胶料配方");
                 foreach (string no in new[] { "R01", "R02" })
                 {
-                    Support.Execute("insert into t_MFG_Material (MaterialNo, MaterialName, MaterialType) values (@no, @no, '15')", "@no", no);
+                    Support.Execute("insert into t_MFG_Material (MaterialNo, MaterialName, MaterialType) values (@no, @no, @s0)", "@s0", "15", "@no", no);
                     Support.Execute(@"insert into t_MFG_FormulaDetail (FormulaGUID, ScaleNo, Section, Interval, Sequence, MaterialNo, SetValue, Speed, [Drop], StopValue, OverproofUp, OverproofDown, Inch, ChannelNo)
                         values ('F-RUB', 0, 1, 0, @seq, @no, 20, 2, 1, 0.5, 0.5, 0.5, 0.2, 1)", "@seq", no == "R01" ? 1 : 2, "@no", no);
                 }
@@ -233,7 +233,7 @@ namespace Tests
             {
                 Assert.True(Plc.Wait(Plc.Centre, "PC.RemoteDBAlarm", true));
                 Assert.True(Support.Wait(() => m.SystemState.RemoteDatabaseConnection && m.AlarmMsg.Alarms.Any(a => a.Source == 1000 && a.AlarmText == "远程数据库连接失败")));
-                Assert.True(Support.Wait(() => Support.Scalar("select id from t_SYS_AlarmLog where AlarmCode = 'PC001'") != null));
+                Assert.True(Support.Wait(() => Support.Scalar("select id from t_SYS_AlarmLog where AlarmCode = @s0", "@s0", "PC001") != null));
             }
             finally
             {
@@ -257,16 +257,16 @@ namespace Tests
             Plc.Set(Plc.Machine, "State.PLCError", false);
             Assert.True(Support.Wait(() => !m.SystemState.Pause && !m.SystemState.PLCError));
 
-            Support.Execute("delete from t_SYS_AlarmLog where AlarmCode in ('PLC007', 'MIX002')");
+            Support.Execute("delete from t_SYS_AlarmLog where AlarmCode in (@s0, @s1)", "@s0", "PLC007", "@s1", "MIX002");
             Plc.Set(Plc.Machine, "Alarm.7", true);
             Plc.Set(Plc.Mixer, "Alarm.2", true);
             Assert.True(Support.Wait(() => m.AlarmMsg.Alarms.Any(a => a.Source == 100 && a.AlarmCode == "PLC007") && m.AlarmMsg.Alarms.Any(a => a.Source == 10 && a.AlarmText == "密炼机压力异常")));
-            Assert.True(Support.Wait(() => Support.Scalar("select AlarmGroup from t_SYS_AlarmLog where AlarmCode = 'PLC007'") as string == "Machine"
-                && Support.Scalar("select AlarmGroup from t_SYS_AlarmLog where AlarmCode = 'MIX002'") as string == "Mixer"));
+            Assert.True(Support.Wait(() => Support.Scalar("select AlarmGroup from t_SYS_AlarmLog where AlarmCode = @s0", "@s0", "PLC007") as string == "Machine"
+                && Support.Scalar("select AlarmGroup from t_SYS_AlarmLog where AlarmCode = @s0", "@s0", "MIX002") as string == "Mixer"));
             Plc.Set(Plc.Machine, "Alarm.7", false);
             Plc.Set(Plc.Mixer, "Alarm.2", false);
             Assert.True(Support.Wait(() => !m.AlarmMsg.Alarms.Any(a => a.AlarmCode == "PLC007" || a.AlarmCode == "MIX002")));
-            Assert.Equal(1, Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_AlarmLog where AlarmCode = 'PLC007'")));
+            Assert.Equal(1, Convert.ToInt32(Support.Scalar("select count(*) from t_SYS_AlarmLog where AlarmCode = @s0", "@s0", "PLC007")));
         }
 
         [Fact]
@@ -298,14 +298,14 @@ namespace Tests
                 values ('WO-Q2', 'F-0001', 'A', 1, 1, 1, 0, 2, 0)");
             Assert.False(m.CanJumpOrderQueue());
             Assert.Equal("", m.GetJumpWorkOrderNo());
-            Support.Execute("update t_MFG_WorkOrder set JumpFlag = 1 where WorkOrderNo = 'WO-Q2'");
+            Support.Execute("update t_MFG_WorkOrder set JumpFlag = 1 where WorkOrderNo = @s0", "@s0", "WO-Q2");
             Assert.True(m.CanJumpOrderQueue());
             Assert.Equal("WO-Q2", m.GetJumpWorkOrderNo());
             m.UpdateJumpState("WO-Q1", "WO-Q2");
             Assert.False(m.CanJumpOrderQueue());
             m.UpdateWorkOrderSchedule();
             Assert.Equal(new[] { "WO-Q2", "WO-Q1" }, m.ScheduleModels.Select(o => o.WorkOrderNo).ToArray());
-            Support.Execute("delete from t_MFG_WorkOrder where WorkOrderNo = 'WO-Q2'");
+            Support.Execute("delete from t_MFG_WorkOrder where WorkOrderNo = @s0", "@s0", "WO-Q2");
         }
     }
 }

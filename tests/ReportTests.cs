@@ -14,7 +14,7 @@ namespace Tests
             foreach (string no in new[] { "R1", "R2" })
             {
                 Support.Execute("insert into t_MFG_Formula (GUID, FormulaCode, FormulaName) values (@g, @c, @n)", "@g", "G-" + no, "@c", no, "@n", "配方" + no);
-                Support.Execute("insert into t_MFG_WorkOrder (WorkOrderNo, FormulaGUID, LineID, MachineID, OrderState) values (@w, @g, 'A', 9, 3)", "@w", "WO-" + no, "@g", "G-" + no);
+                Support.Execute("insert into t_MFG_WorkOrder (WorkOrderNo, FormulaGUID, LineID, MachineID, OrderState) values (@w, @g, @s0, 9, 3)", "@s0", "A", "@w", "WO-" + no, "@g", "G-" + no);
             }
             Action<string, int, string, bool, int> weigh = (no, batch, time, valid, error) => Support.Execute(
                 "insert into t_MFG_WeighingRecord (WorkOrderNo, Batch, WeighTime, IsValid, IsError) values (@w, @b, @t, @v, @e)",

@@ -28,7 +28,7 @@ namespace Tests
             Support.Compose("LanteBex");
             Assert.True(Start.Program.CheckUser(Support.Config, "LanteBex"));
             Assert.False(Start.Program.CheckUser(Support.Config, "nobody"));
-            Support.Execute("insert into t_SYS_User (UserNo, UserName, Password, IsValid) values (@n, @n, '', 0)", "@n", "disabled1");
+            Support.Execute("insert into t_SYS_User (UserNo, UserName, Password, IsValid) values (@n, @n, @s0, 0)", "@s0", "", "@n", "disabled1");
             Assert.False(Start.Program.CheckUser(Support.Config, "disabled1"));
         }
     }
