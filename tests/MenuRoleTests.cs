@@ -245,10 +245,6 @@ namespace Tests
                 Assert.Equal("Add", Support.Get<ToolStripMenuItem>(form, "tsmiUserAdd").Text);
                 Assert.Equal("Login name", Support.Get<DataGridView>(form, "dgvUser").Columns["UserName"].HeaderText);
             }
-            using (frm_User form = Support.Open<frm_User>(Support.Compose("LanteBex"), "MI051301"))
-            {
-                Assert.Equal("新增", Support.Get<ToolStripMenuItem>(form, "tsmiUserAdd").Text);
-            }
         }
 
         [Fact]

@@ -898,7 +898,7 @@ namespace ControllerLib.Business.Component
 
                 Dictionary<string, int> dicValue = new Dictionary<string, int>();
                 // When the countdown ends, writing 0 clears the bucket number. This goes through
-                // the single-key bucket-0 path, handle 2.
+                // the single-key bucket-0 path, handle 1.
                 dicValue.Add("BucketNo", 0);
                 BarcodeCodeScanningWrite(dicValue);
 

@@ -7,13 +7,5 @@ namespace ControllerLib.Business.Event
     /// </summary>
     public class NListEventArgs<T> : EventArgs
     {
-        public T Item { get; }
-        public int Index { get; }
-
-        public NListEventArgs(T item, int index)
-        {
-            Item = item;
-            Index = index;
-        }
     }
 }

@@ -28,13 +28,8 @@ namespace ControllerLib.Business.Model
 
         public void Add(T item)
         {
-            int index;
-            lock (list)
-            {
-                list.Add(item);
-                index = list.Count - 1;
-            }
-            OnInsert?.Invoke(this, new NListEventArgs<T>(item, index));
+            lock (list) list.Add(item);
+            OnInsert?.Invoke(this, new NListEventArgs<T>());
         }
 
         public void Clear()

@@ -44,12 +44,10 @@ namespace ControllerLib.Business.Scales
         public List<BoolNotify> ConduitStateValues { get; } = new List<BoolNotify>();
         public List<BoolNotify> AlarmStateValues { get; } = new List<BoolNotify>();
 
-        protected readonly WorkOrderModel CurrentWorkOrder;
         private readonly PlcConnection plc;
 
         public ScaleEx(WorkOrderModel currentWorkOrder, Dictionary<string, string> systemConfig, ScaleAttribute scaleProperty, IOpcuaConfig opcuaConfig, Server server)
         {
-            CurrentWorkOrder = currentWorkOrder;
             ScaleProperty = scaleProperty;
             Group conduit = server.Groups.FirstOrDefault(g => g.Name == "Conduit");
             if (conduit != null)

@@ -36,13 +36,13 @@ namespace dbHelper
             return cmd;
         }
 
-        public SqlDataReader ExecuteReader(string sql, params SqlParameter[] parameters)
+        public SqlDataReader ExecuteReader(string sql)
         {
             SqlConnection conn = new SqlConnection(connectionString);
             try
             {
                 conn.Open();
-                return Command(conn, sql, parameters).ExecuteReader(CommandBehavior.CloseConnection);
+                return new SqlCommand(sql, conn).ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch
             {
