@@ -38,7 +38,7 @@ namespace Tests
         /// <summary>
         /// 新增/编辑用户对话框：填写后确定
         /// </summary>
-        private static System.Action<Form> UserDialog(string userName, string nickName, string password, string groupNo)
+        private static System.Action<Form> UserDialog(string userName, string nickName, string password, string groupNo, bool close = true)
         {
             return d =>
             {
@@ -48,7 +48,7 @@ namespace Tests
                 Support.Get<TextBox>(d, "txtPassword").Text = password;
                 Support.Get<ComboBox>(d, "cbUserGroup").SelectedValue = groupNo;
                 Support.Get<Button>(d, "btnOK").PerformClick();
-                d.Close();
+                if (close) d.Close();
             };
         }
 
@@ -112,6 +112,22 @@ namespace Tests
         }
 
         [Fact]
+        public void EveryUserAddedFromOneDialogGetsItsRole()
+        {
+            Start.Plugins plugins = Support.Compose("LanteBex");
+            using (frm_User form = Support.Open<frm_User>(plugins, "MI051301"))
+            {
+                Assert.Equal(new[] { "新增成功", "新增成功" }, Support.Modal(() => Click(form, "tsmiUserAdd"), dialog: d =>
+                {
+                    UserDialog("op2", "Operator 2", "pw2", "level-1", false)(d);
+                    UserDialog("op3", "Operator 3", "pw3", "level-1")(d);
+                }));
+            }
+            Assert.Equal("level-1", Support.Scalar("select UserGroupNo from t_SYS_UserGroupMapping where UserName = @s0", "@s0", "op2"));
+            Assert.Equal("level-1", Support.Scalar("select UserGroupNo from t_SYS_UserGroupMapping where UserName = @s0", "@s0", "op3"));
+        }
+
+        [Fact]
         public void AnExistingUserNameOrRoleNumberAndTheLoggedInUserAreRefused()
         {
             Start.Plugins plugins = Support.Compose("level-3");
@@ -148,16 +164,25 @@ namespace Tests
             // 新角色带有默认角色的权限
             Assert.Equal("M05", Support.Scalar("select ParentAuthNo from t_SYS_UserGroupPermission where UserGroupNo = @s0 and AuthNo = @s1", "@s0", "shift-a", "@s1", "MI051301"));
 
-            UserGroupModel role = new UserGroupModel() { GroupNo = "shift-a", GroupName = "shift-a", GroupNameText = "早班", IsValid = 1 };
-            using (frm_UserAGroup form = new frm_UserAGroup(Support.Config, Start.Program.ReadLanguages(), role))
+            // 在角色权限管理的角色框中修改角色，保存后角色框重新加载（停用的角色不再列出）
+            using (frm_GroupAuthUser form = Support.Open<frm_GroupAuthUser>(plugins, "MI051304"))
             {
-                form.Show();
-                Assert.True(Support.Get<TextBox>(form, "txtGroupNo").ReadOnly);
-                Support.Get<TextBox>(form, "txtGroupNameText").Text = "白班";
-                Support.Get<CheckBox>(form, "chkIsValid").Checked = false;
-                Assert.Equal(new[] { "编辑成功" }, Support.Modal(() => Support.Get<Button>(form, "btnOK").PerformClick()));
+                ComboBox roles = Support.Get<ComboBox>(form, "cbRoles");
+                roles.SelectedValue = "shift-a";
+                Assert.Equal(new[] { "编辑成功" }, Support.Modal(() => Click(form, "tsmiGroupEdit"), dialog: d =>
+                {
+                    Assert.True(Support.Get<TextBox>(d, "txtGroupNo").ReadOnly);
+                    Assert.Equal("早班", Support.Get<TextBox>(d, "txtGroupNameText").Text);
+                    Support.Get<TextBox>(d, "txtGroupNameText").Text = "白班";
+                    Support.Get<TextBox>(d, "txtNotes").Text = "8-16";
+                    Support.Get<CheckBox>(d, "chkIsValid").Checked = false;
+                    Support.Get<Button>(d, "btnOK").PerformClick();
+                    d.Close();
+                }));
+                Assert.DoesNotContain(((DataTable)roles.DataSource).AsEnumerable(), r => r.Field<string>("UserGroupNo") == "shift-a");
             }
             Assert.Equal("白班", Support.Scalar("select UserGroupNameText from t_SYS_UserGroup where UserGroupNo = @s0", "@s0", "shift-a"));
+            Assert.Equal("8-16", Support.Scalar("select Notes from t_SYS_UserGroup where UserGroupNo = @s0", "@s0", "shift-a"));
             Assert.Equal(false, Support.Scalar("select IsValid from t_SYS_UserGroup where UserGroupNo = @s0", "@s0", "shift-a"));
         }
 

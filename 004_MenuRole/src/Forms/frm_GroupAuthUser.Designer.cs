@@ -29,6 +29,8 @@ namespace MenuRole.Forms
             this.saveEnable = new System.Windows.Forms.ToolStripMenuItem();
             this.msFormRole = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.saveFEnable = new System.Windows.Forms.ToolStripMenuItem();
+            this.msGroup = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.tsmiGroupEdit = new System.Windows.Forms.ToolStripMenuItem();
             ((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).BeginInit();
             this.splitContainer1.Panel1.SuspendLayout();
             this.splitContainer1.Panel2.SuspendLayout();
@@ -36,6 +38,7 @@ namespace MenuRole.Forms
             this.panel1.SuspendLayout();
             this.msRole.SuspendLayout();
             this.msFormRole.SuspendLayout();
+            this.msGroup.SuspendLayout();
             this.SuspendLayout();
             // 
             // tvAuth
@@ -111,6 +114,7 @@ namespace MenuRole.Forms
             // 
             // cbRoles
             // 
+            this.cbRoles.ContextMenuStrip = this.msGroup;
             this.cbRoles.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cbRoles.FormattingEnabled = true;
             this.cbRoles.Location = new System.Drawing.Point(70, 14);
@@ -147,6 +151,20 @@ namespace MenuRole.Forms
             this.saveFEnable.Text = "停用";
             this.saveFEnable.Click += new System.EventHandler(this.saveFEnable_Click);
             // 
+            // msGroup
+            // 
+            this.msGroup.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.tsmiGroupEdit});
+            this.msGroup.Name = "msGroup";
+            this.msGroup.Size = new System.Drawing.Size(101, 26);
+            // 
+            // tsmiGroupEdit
+            // 
+            this.tsmiGroupEdit.Name = "tsmiGroupEdit";
+            this.tsmiGroupEdit.Size = new System.Drawing.Size(100, 22);
+            this.tsmiGroupEdit.Text = "修改";
+            this.tsmiGroupEdit.Click += new System.EventHandler(this.tsmiGroupEdit_Click);
+            // 
             // frm_GroupAuthUser
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
@@ -166,6 +184,7 @@ namespace MenuRole.Forms
             this.panel1.ResumeLayout(false);
             this.msRole.ResumeLayout(false);
             this.msFormRole.ResumeLayout(false);
+            this.msGroup.ResumeLayout(false);
             this.ResumeLayout(false);
 
         }
@@ -183,5 +202,7 @@ namespace MenuRole.Forms
         private System.Windows.Forms.ContextMenuStrip msFormRole;
         private System.Windows.Forms.ToolStripMenuItem saveFEnable;
         private System.Windows.Forms.Button btnSaveXml;
+        private System.Windows.Forms.ContextMenuStrip msGroup;
+        private System.Windows.Forms.ToolStripMenuItem tsmiGroupEdit;
     }
 }

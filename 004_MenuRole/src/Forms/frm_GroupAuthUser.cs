@@ -192,6 +192,32 @@ namespace MenuRole.Forms
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.DMS_BC);
             }
         }
+
+        /// <summary>
+        /// 修改选中的角色，保存后重新加载角色
+        /// </summary>
+        private void tsmiGroupEdit_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                DataRowView row = cbRoles.SelectedItem as DataRowView;
+                if (row == null) return;
+                UserGroupModel ugm = new UserGroupModel();
+                ugm.GroupNo = row["UserGroupNo"].ToString();
+                ugm.GroupName = row["UserGroupName"].ToString();
+                ugm.GroupNameText = row["UserGroupNameText"].ToString();
+                ugm.Notes = row["Notes"].ToString();
+                ugm.IsValid = row["IsValid"].ToString().ToLower().Equals("true") ? 1 : 0;
+                frm_UserAGroup fug = new frm_UserAGroup(this.dicConfig, this.dicLanguages, ugm);
+                fug.AddComplete = groupNo => bindCBRoles();
+                fug.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                Log.GetIns().WriteErrorLog(ex, Log.LogType.DMS_BC);
+                MessageBox.Show(ex.Message);
+            }
+        }
         #endregion
 
         #region 绑定Adv权限树

@@ -158,7 +158,8 @@ namespace MenuRole.Forms
                 {
                     if (_OldGroupNo != "") b_Login.DeleteGroupMapping(userName, _OldGroupNo);
                     if (um.UserGroupNo != "") b_Login.AddUserGroupMapping(userName, um.UserGroupNo);
-                    _OldGroupNo = um.UserGroupNo;
+                    // 新增时每个用户都没有原角色
+                    if (_UserMdl != null) _OldGroupNo = um.UserGroupNo;
                 }
                 if (_UserMdl == null)
                     MessageBox.Show(ok ? GetWordByCode("W0651", "新增成功") : GetWordByCode("W0652", "新增失败"));
