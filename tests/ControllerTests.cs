@@ -126,6 +126,30 @@ namespace Tests
         }
 
         [Fact]
+        public void HostScaleAndMachineAlarmsAreListedAndRecordedWithTheRunningSection()
+        {
+            ProcessMachine m = Controller.Produce("WO-ALARM", 2);
+            Plc.Set(1, "Request", true);
+            Assert.True(Support.Wait(() => m.HostScales[0].MeasuringSection?.WorkOrderNo == "WO-ALARM"));
+            int batch = m.HostScales[0].MeasuringSection.CurrentBatch;
+            Support.Execute("delete from t_SYS_AlarmLog");
+            Plc.Set(Plc.Machine, "Alarm.1", true);
+            Plc.Set(Plc.Machine, "Alarm.7", true);
+            try
+            {
+                Assert.True(Support.Wait(() => m.AlarmMsg.Alarms.Any(a => a.AlarmCode == "PLC001") && m.AlarmMsg.Alarms.Any(a => a.AlarmCode == "PLC007")));
+                Assert.True(Support.Wait(() => 1.Equals(Support.Scalar("select count(*) from t_SYS_AlarmLog where AlarmCode = @c and WorkOrderNo = @no and Batch = @b", "@c", "PLC001", "@no", "WO-ALARM", "@b", batch))));
+                Assert.True(Support.Wait(() => 1.Equals(Support.Scalar("select count(*) from t_SYS_AlarmLog where AlarmCode = @c and WorkOrderNo is null", "@c", "PLC007"))));
+            }
+            finally
+            {
+                Plc.Set(Plc.Machine, "Alarm.1", false);
+                Plc.Set(Plc.Machine, "Alarm.7", false);
+            }
+            Assert.True(Support.Wait(() => !m.AlarmMsg.Alarms.Any(a => a.AlarmCode == "PLC001" || a.AlarmCode == "PLC007")));
+        }
+
+        [Fact]
         public void TheScheduleAndTheBinStockListsFollowTheDatabase()
         {
             ProcessMachine m = Controller.Machine;

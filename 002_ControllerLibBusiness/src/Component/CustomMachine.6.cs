@@ -443,9 +443,25 @@ namespace ControllerLib.Business.Component
         }
 
         /// <summary>
-        /// 在界面线程执行（WPF 应用的 Dispatcher）
+        /// 在界面线程执行（WPF 应用的 Dispatcher）；没有 WPF 应用时只记录日志，不更新界面
         /// </summary>
         private void BeginInvokeUI(Action action)
+        {
+            try
+            {
+                DispatcherBeginInvoke(action);
+            }
+            catch (Exception ex)
+            {
+                Log.GetIns().WriteErrorLog(ex, Log.LogType.计量设备报警);
+            }
+        }
+
+        /// <summary>
+        /// 用到 WPF 类型的一行单独成方法：没有 WPF 时编译此方法的异常由调用方捕获
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void DispatcherBeginInvoke(Action action)
         {
             Application.Current.Dispatcher.BeginInvoke(action);
         }
