@@ -49,9 +49,9 @@ namespace AutoScale.DAL.Forms
                 SQL.AppendLine("group by WorkOrderNo)  t6 on  t6.WorkOrderNo =  t1.WorkOrderNo ");
                 SQL.AppendLine("left join  t_MFG_WorkOrder t2 on t2.WorkOrderNo = t1.WorkOrderNo ");
                 SQL.AppendLine("left join t_MFG_Formula t3 on t3.GUID = t2.FormulaGUID ");
-                // Grouping by t6.NGBatch keeps one faulty count per work order group, and the
-                // outer query sums these per recipe.
-                SQL.AppendLine("group by t3.FormulaCode,t3.FormulaName ,t6.NGBatch ");
+                // Grouping by work order keeps one faulty count per work order, and the outer
+                // query sums these per recipe.
+                SQL.AppendLine("group by t3.FormulaCode,t3.FormulaName ,t1.WorkOrderNo,t6.NGBatch ");
                 SQL.AppendLine(") tt group by  FormulaCode,FormulaName)tn ");
 
                 DataTable dt = db.ExecuteDataTable(SQL.ToString());
