@@ -9,7 +9,7 @@ export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 install() {
     local pkgs="mono-devel libmono-system-windows-forms4.0-cil libmono-system-componentmodel-composition4.0-cil
         libmono-system-data4.0-cil libmono-system-data-datasetextensions4.0-cil libmono-system-servicemodel4.0a-cil
-        xvfb xauth" need="" p
+        xvfb xauth netcat-openbsd" need="" p
     for p in $pkgs; do
         dpkg-query -W -f='${Status}' "$p" 2>/dev/null | grep -q "ok installed" || need="$need $p"
     done
@@ -42,6 +42,10 @@ case "$1" in
         dotnet build Controller.sln
         rm -rf .run/test
         standins .run/test
+        # MES 替身（端口见 003_AutoScaleDAL/example/App.config）
+        dotnet stubs/Mes/bin/Debug/net10.0/Mes.dll 18733 > .run/test/mes.log 2>&1 &
+        pids="$pids $!"
+        for i in $(seq 50); do grep -q listening .run/test/mes.log && break; sleep 0.2; done
         x dotnet test tests/Tests.csproj --no-build
         ;;
     start)

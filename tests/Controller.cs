@@ -47,11 +47,12 @@ namespace Tests
         /// </summary>
         public static void NewOrder(string workOrderNo, int batches, string formulaGuid = "F-0001")
         {
-            Support.Execute("update t_MFG_WorkOrder set OrderState = 3 where MachineID = 1");
+            Support.Execute("update t_MFG_WorkOrder set OrderState = @done where MachineID = @machine", "@done", 3, "@machine", 1);
             Support.Execute("delete from t_MFG_WorkOrder where WorkOrderNo = @no", "@no", workOrderNo);
             Support.Execute("delete from t_MFG_WeighingRecord where WorkOrderNo = @no", "@no", workOrderNo);
             Support.Execute(@"insert into t_MFG_WorkOrder (WorkOrderNo, FormulaGUID, LineID, MachineID, OrderState, TargetBatchNum, BatchNum, OrderWeight, FinishWeight, BU_Code, Sequence, JumpFlag)
-                values (@no, @f, 'A', 1, 1, @b, 0, 100, 0, 'BU1', 1, 0)", "@no", workOrderNo, "@f", formulaGuid, "@b", batches);
+                values (@no, @f, @line, @machine, @state, @b, @zero, @weight, @zero, @bu, @seq, @zero)", "@no", workOrderNo, "@f", formulaGuid, "@b", batches,
+                "@line", "A", "@machine", 1, "@state", 1, "@weight", 100, "@zero", 0, "@bu", "BU1", "@seq", 1);
         }
 
         /// <summary>

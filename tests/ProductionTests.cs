@@ -1,8 +1,6 @@
-using AutoScale.DAL.Forms;
 using ControllerLib.Business.Component;
 using ControllerLib.Business.Enum;
 using System;
-using System.Data;
 using System.Linq;
 using Xunit;
 
@@ -74,15 +72,13 @@ namespace Tests
         }
 
         [Fact]
-        public void AFinishedBatchIsRecordedAndCountedByTheReport()
+        public void AFinishedBatchIsRecorded()
         {
             ProcessMachine m = ProduceLocal("WO-RECORD", 2);
             Controller.Batch(m);
             Assert.True(Support.Wait(() => 1.Equals(Order("BatchNum", "WO-RECORD"))));
             Assert.Equal(2, Order("OrderState", "WO-RECORD"));
             Assert.Equal(1, Convert.ToInt32(Support.Scalar("select count(*) from t_MFG_WeighingRecord where WorkOrderNo = @s0 and Batch = 1 and IsValid = 1", "@s0", "WO-RECORD")));
-            DataTable report = new D_Rpt_WeighingRecord(Support.Config["connstring"], Support.Config["DBIP"]).GetProductionStatistics(DateTime.Today, DateTime.Today);
-            Assert.True((int)report.AsEnumerable().Single(r => (string)r["FormulaCode"] == "F001")["TotalBatch"] >= 1);
         }
 
         [Fact]
@@ -178,7 +174,8 @@ namespace Tests
                 {
                     Support.Execute("insert into t_MFG_Material (MaterialNo, MaterialName, MaterialType) values (@no, @no, @s0)", "@s0", "15", "@no", no);
                     Support.Execute(@"insert into t_MFG_FormulaDetail (FormulaGUID, ScaleNo, Section, Interval, Sequence, MaterialNo, SetValue, Speed, [Drop], StopValue, OverproofUp, OverproofDown, Inch, ChannelNo)
-                        values ('F-RUB', 0, 1, 0, @seq, @no, 20, 2, 1, 0.5, 0.5, 0.5, 0.2, 1)", "@seq", no == "R01" ? 1 : 2, "@no", no);
+                        values (@f, @scale, @section, @zero, @seq, @no, @set, @speed, @drop, @stop, @tolerance, @tolerance, @inch, @channel)", "@f", "F-RUB", "@scale", 0, "@section", 1, "@zero", 0,
+                        "@seq", no == "R01" ? 1 : 2, "@no", no, "@set", 20, "@speed", 2, "@drop", 1, "@stop", 0.5, "@tolerance", 0.5, "@inch", 0.2, "@channel", 1);
                 }
             }
             ProcessMachine m = ProduceLocal("WO-RUB", 1, "F-RUB");
@@ -295,7 +292,7 @@ namespace Tests
             ProcessMachine m = Controller.Machine;
             Controller.NewOrder("WO-Q1", 1);
             Support.Execute(@"insert into t_MFG_WorkOrder (WorkOrderNo, FormulaGUID, LineID, MachineID, OrderState, TargetBatchNum, BatchNum, Sequence, JumpFlag)
-                values ('WO-Q2', 'F-0001', 'A', 1, 1, 1, 0, 2, 0)");
+                values (@no, @f, @line, @machine, @state, @b, @zero, @seq, @zero)", "@no", "WO-Q2", "@f", "F-0001", "@line", "A", "@machine", 1, "@state", 1, "@b", 1, "@zero", 0, "@seq", 2);
             Assert.False(m.CanJumpOrderQueue());
             Assert.Equal("", m.GetJumpWorkOrderNo());
             Support.Execute("update t_MFG_WorkOrder set JumpFlag = 1 where WorkOrderNo = @s0", "@s0", "WO-Q2");

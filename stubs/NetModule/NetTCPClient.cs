@@ -1,6 +1,6 @@
 // Replacement of the barcode scanners' TCP library (outside code): the members the controller calls,
 // over real sockets. The scanner's RS232-to-Ethernet module is a TCP server at RemoteIP:RemotePort that
-// sends each barcode as a line; any TCP server does, e.g. `nc -lk 127.0.0.1 9000` and type a barcode.
+// sends each barcode ended by CR; any TCP server does, e.g. the README's `nc -lk 127.0.0.1 9000` loop.
 using System;
 using System.Net.Sockets;
 using System.Text;
