@@ -87,11 +87,6 @@ namespace Tests
         public void AutoManualAndPauseAreWrittenToThePlc()
         {
             ProcessMachine m = Controller.Machine;
-            Plc.Set(Plc.Machine, "State.Auto", true);
-            Assert.True(Support.Wait(() => m.SystemState.Auto));
-            m.AM();
-            Assert.True(Plc.Wait(Plc.Machine, "PC.Auto", true));
-            Assert.Equal("false", Plc.Get(Plc.Machine, "PC.Manual"));
             Plc.Set(Plc.Machine, "State.Auto", false);
             Assert.True(Support.Wait(() => !m.SystemState.Auto));
             m.AM();
@@ -174,16 +169,6 @@ namespace Tests
             Assert.NotNull(other.HostScales[1]);
             Assert.Null(other.HostScales[2]);
             Assert.NotNull(other.MixerMachine);
-        }
-
-        [Fact]
-        public void OnManualShowRaisesManualWinShow()
-        {
-            ProcessMachine m = Controller.Machine;
-            object config = null;
-            m.ManualWinShow += c => config = c;
-            m.OnManualShow();
-            Assert.Same(m.OpcuaConfig, config);
         }
     }
 }

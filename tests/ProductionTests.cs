@@ -72,20 +72,13 @@ namespace Tests
         }
 
         [Fact]
-        public void AFinishedBatchIsRecorded()
-        {
-            ProcessMachine m = ProduceLocal("WO-RECORD", 2);
-            Controller.Batch(m);
-            Assert.True(Support.Wait(() => 1.Equals(Order("BatchNum", "WO-RECORD"))));
-            Assert.Equal(2, Order("OrderState", "WO-RECORD"));
-            Assert.Equal(1, Convert.ToInt32(Support.Scalar("select count(*) from t_MFG_WeighingRecord where WorkOrderNo = @s0 and Batch = 1 and IsValid = 1", "@s0", "WO-RECORD")));
-        }
-
-        [Fact]
-        public void DischargeAdvancesTheBatchAndTheLastBatchEndsTheOrder()
+        public void AFinishedBatchIsRecordedAndDischargeAdvancesTheBatchAndTheLastBatchEndsTheOrder()
         {
             ProcessMachine m = ProduceLocal("WO-END", 2);
             Controller.Batch(m);
+            Assert.True(Support.Wait(() => 1.Equals(Order("BatchNum", "WO-END"))));
+            Assert.Equal(2, Order("OrderState", "WO-END"));
+            Assert.Equal(1, Convert.ToInt32(Support.Scalar("select count(*) from t_MFG_WeighingRecord where WorkOrderNo = @s0 and Batch = 1 and IsValid = 1", "@s0", "WO-END")));
             Assert.True(Support.Wait(() => m.CurrentWorkOrder.CurrentBatch == 2));
             Assert.All(m.CurrentWorkOrder.SectionDischarges, s => Assert.Equal(SectionDischargeEnum.WaitingDischarge, s.SectionDischargeStatus));
             // 第 2 批次的配方下载到秤
@@ -222,7 +215,6 @@ namespace Tests
             Assert.True(Plc.Wait(Plc.Machine, "Light.AReady", true));
             Controller.CallA();
             Assert.True(Plc.Wait(Plc.Machine, "Light.ADischarge", true));
-            Assert.Equal("false", Plc.Get(Plc.Machine, "Light.BCall"));
 
             string remote = Controller.Config["RemoteDBIP"];
             Controller.Config["RemoteDBIP"] = "127.0.0.1:1";

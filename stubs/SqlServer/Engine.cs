@@ -29,12 +29,11 @@ sealed class Session : IDisposable
     static long txCounter;
     static readonly object createLock = new();
 
-    public string Db;
     SqliteConnection conn; sqlite3 h;
     public bool InTx; public long TxId;
     Dictionary<string, object> vars = new(StringComparer.OrdinalIgnoreCase);
 
-    sealed class TableInfo { public string Name; public List<(string Col, TType T)> Cols = new(); public string Ident; }
+    sealed class TableInfo { public string Name; public List<(string Col, TType T)> Cols = new(); }
     Dictionary<string, TableInfo> schema = new(StringComparer.OrdinalIgnoreCase);
     long schemaVer = -1;
 
@@ -65,7 +64,6 @@ sealed class Session : IDisposable
     public Session(string db)
     {
         var path = DbPath(db) ?? throw new SqlErr(4060, $"Cannot open database \"{db}\" requested by the login. The login failed.", 11);
-        Db = db;
         conn = new SqliteConnection($"Data Source={path};Pooling=False");
         conn.Open();
         h = conn.Handle;
@@ -74,9 +72,6 @@ sealed class Session : IDisposable
     }
 
     public void Dispose() { try { Rollback(); } catch { } conn.Dispose(); }
-
-    /// <summary>Pooled connection handed out again: drop what the previous user left.</summary>
-    public void Reset() { if (InTx) Rollback(); vars.Clear(); }
 
     // ---------------------------------------------------------------- transactions
     public void Begin()
@@ -152,7 +147,6 @@ sealed class Session : IDisposable
             case byte or short or int or long: sqlite3_bind_int64(st, i, Convert.ToInt64(v)); break;
             case float or double or decimal: sqlite3_bind_double(st, i, Convert.ToDouble(v)); break;
             case DateTime d: sqlite3_bind_text(st, i, d.ToString(DtFmt, Inv)); break;
-            case byte[] a: sqlite3_bind_blob(st, i, a); break;
             default: sqlite3_bind_text(st, i, Convert.ToString(v, Inv)); break;
         }
     }
@@ -188,7 +182,7 @@ sealed class Session : IDisposable
                 if (decl.Equals("INTEGER", StringComparison.OrdinalIgnoreCase) && (long)c[5] == 1)
                 {
                     var m = Regex.Match((string)r[1] ?? "", Q(col).Replace("\"", "\\\"") + @"\s+INTEGER\s*/\*([^*]+)\*/", RegexOptions.IgnoreCase);
-                    tt = TType.Parse(m.Success ? m.Groups[1].Value : "int"); if (m.Success) ti.Ident = col;
+                    tt = TType.Parse(m.Success ? m.Groups[1].Value : "int");
                 }
                 else tt = TType.Parse(decl) ?? new TType("nvarchar", 4000);
                 ti.Cols.Add((col, tt));
@@ -214,7 +208,7 @@ sealed class Session : IDisposable
                 LoadSchema();
                 var c = new Ctx(this, f.Cond);
                 bool yes = Convert.ToInt64(Scalar($"select case when ({c.Translate(0, f.Cond.Count)}) then 1 else 0 end", vars)) == 1;
-                if (yes) Exec(f.Then, sink); else if (f.Else != null) Exec(f.Else, sink);
+                if (yes) Exec(f.Then, sink);
                 break;
             case Simple x: ExecSimple(x.T, sink); break;
         }
@@ -242,12 +236,6 @@ sealed class Session : IDisposable
                     sink.Done(0, null); return;
                 }
             case "create" when next == "table": CreateTable(t); sink.Done(0, null); return;
-            case "create":
-            case "drop":
-                {
-                    var keep = t.Where(x => !x.Is("clustered") && !x.Is("nonclustered")).ToList();
-                    Exec(new Ctx(this, keep).Translate(0, keep.Count)); sink.Done(0, null); return;
-                }
             case "alter": Alter(t); sink.Done(0, null); return;
             case "truncate":
                 {
@@ -258,34 +246,11 @@ sealed class Session : IDisposable
                         Run("DELETE FROM sqlite_sequence WHERE name = @n", new() { ["@n"] = name }, out _);
                     sink.Done(0, null); return;
                 }
-            case "exec": case "execute":
-                if (t.Any(x => x.Is("sp_addextendedproperty") || x.Is("sp_updateextendedproperty"))) { sink.Done(0xE0, null); return; }
+            case "exec":
+                if (t.Any(x => x.Is("sp_addextendedproperty"))) { sink.Done(0xE0, null); return; }
                 throw new SqlErr(2812, $"Could not find stored procedure '{(t.Count > 1 ? t[1].V : "")}'.");
-            case "declare":
-                foreach (var (s, e) in Split(t, 1, t.Count))
-                {
-                    if (t[s].K != K.Var) throw new SqlErr(102, "Incorrect syntax near 'declare'.");
-                    int eq = t.FindIndex(s, e - s, x => x.IsOp("="));
-                    vars[t[s].V] = eq < 0 ? null : Eval(t, eq + 1, e);
-                }
-                sink.Done(0, null); return;
-            case "set":
-                if (t.Count > 2 && t[1].K == K.Var && t[2].IsOp("=")) vars[t[1].V] = Eval(t, 3, t.Count);
-                sink.Done(0, null); return;   // SET NOCOUNT / options: nothing to do
-            case "begin":
-                Begin(); sink.Tran(8, TxId); sink.Done(0, null); return;
-            case "commit":
-                { long id = TxId; Commit(); sink.Tran(9, id); sink.Done(0, null); return; }
-            case "rollback":
-                { long id = TxId; Rollback(); sink.Tran(10, id); sink.Done(0, null); return; }
         }
         throw new SqlErr(102, $"Incorrect syntax near '{t[0].V}'.");
-    }
-
-    object Eval(List<Tok> t, int s, int e)
-    {
-        var c = new Ctx(this, t);
-        return Scalar("select " + c.Translate(s, e), vars);
     }
 
     static string ObjName(List<Tok> t, ref int i)
@@ -357,7 +322,6 @@ sealed class Session : IDisposable
         {
             case "int": return checked((int)Whole(v));
             case "bigint": return Whole(v);
-            case "smallint": return checked((short)Whole(v));
             case "tinyint": return checked((byte)Whole(v));
             case "bit": return v is string s0 && bool.TryParse(s0, out var bb) ? bb : Whole(v) != 0;
             case "float": return v is string s1 ? double.Parse(s1, Inv) : Convert.ToDouble(v, Inv);
@@ -436,27 +400,16 @@ sealed class Session : IDisposable
             decl.Append('(').Append(string.Join(",", Split(t, k + 1, c).Select(a => t[a.s].Is("max") ? "-1" : t[a.s].V))).Append(')');
             k = c + 1;
         }
-        bool notNull = false, pk = false, uq = false; string dflt = null;
+        bool notNull = false;
         for (; k < e; k++)
         {
             var x = t[k];
             if (x.Is("identity")) { ident = true; if (k + 1 < e && t[k + 1].IsOp("(")) k = Match(t, k + 1); }
             else if (x.Is("not") && k + 1 < e && t[k + 1].Is("null")) { notNull = true; k++; }
-            else if (x.Is("constraint") || x.Is("collate")) k++;
-            else if (x.Is("primary")) { pk = true; k++; }
-            else if (x.Is("unique")) uq = true;
-            else if (x.Is("default"))
-            {
-                int ds = k + 1, de = ds + 1;
-                if (t[ds].IsOp("(")) de = Match(t, ds) + 1;
-                else if (de < e && t[de].IsOp("(")) de = Match(t, de) + 1;
-                dflt = new Ctx(this, t).Translate(ds, de); k = de - 1;
-            }
         }
         var tt = TType.Parse(decl.ToString());
         if (ident) return $"{Q(name)} INTEGER /*{decl}*/ PRIMARY KEY AUTOINCREMENT";
-        return $"{Q(name)} {decl}" + (tt != null && tt.IsString ? " COLLATE NOCASE" : "") + (notNull ? " NOT NULL" : "")
-            + (dflt != null ? $" DEFAULT ({dflt})" : "") + (pk ? " PRIMARY KEY" : "") + (uq ? " UNIQUE" : "");
+        return $"{Q(name)} {decl}" + (tt != null && tt.IsString ? " COLLATE NOCASE" : "") + (notNull ? " NOT NULL" : "");
     }
 
     void Alter(List<Tok> t)
@@ -464,7 +417,7 @@ sealed class Session : IDisposable
         if (t.Count < 4 || !t[1].Is("table")) throw new SqlErr(102, "Incorrect syntax near 'alter'.");
         int i = 2; string name = ObjName(t, ref i);
         if (!schema.ContainsKey(name)) throw new SqlErr(4902, $"Cannot find the object \"{name}\" because it does not exist or you do not have permissions.");
-        if (i >= t.Count || !t[i].Is("add")) throw new SqlErr(102, "Only ALTER TABLE ... ADD is supported.");
+        if (i >= t.Count || !t[i].Is("add")) throw new SqlErr(102, "Only ALTER TABLE ... ADD CONSTRAINT ... DEFAULT ... FOR is supported.");
         i++;
         int d = t.FindIndex(i, x => x.Is("default"));
         if (t[i].Is("constraint") && d == i + 2)
@@ -490,8 +443,7 @@ sealed class Session : IDisposable
             catch { Exec("ROLLBACK TO sa_alter"); Exec("RELEASE sa_alter"); throw; }
             return;
         }
-        if (t[i].Is("constraint")) return;   // ADD CONSTRAINT PRIMARY KEY / UNIQUE / CHECK on an existing table: ignored
-        foreach (var (s, e) in Split(t, i, t.Count)) Exec($"ALTER TABLE {Q(name)} ADD COLUMN {ColumnDef(t, s, e, out _)}");
+        throw new SqlErr(102, "Only ALTER TABLE ... ADD CONSTRAINT ... DEFAULT ... FOR is supported.");
     }
 
     // ---------------------------------------------------------------- translation and type inference of one statement
@@ -536,27 +488,16 @@ sealed class Session : IDisposable
                 if (i >= 2 && IsCmp(t[i - 1]) && t[i - 2].IsName) col = t[i - 2].V;
                 else if (i + 2 < t.Count && IsCmp(t[i + 1]) && t[i + 2].IsName)
                     col = i + 4 < t.Count && t[i + 3].IsOp(".") ? t[i + 4].V : t[i + 2].V;
-                else if (i >= 2 && t[i - 1].Is("between") && t[i - 2].IsName) col = t[i - 2].V;
-                else if (i >= 4 && t[i - 1].Is("and") && t[i - 3].Is("between") && t[i - 4].IsName) col = t[i - 4].V;
                 var ct = col == null ? null : ColType(col);
                 if (ct != null) Coerce(i, ct);
             }
-            // INSERT [INTO] X [(cols)] VALUES (...), (...)
+            // INSERT INTO X (cols) VALUES (...), (...)
             if (t.Count < 3 || !t[0].Is("insert")) return;
-            int j = t[1].Is("into") ? 2 : 1; string name = ObjName(t, ref j);
-            if (!ss.schema.TryGetValue(name, out var ti)) return;
-            List<TType> types;
-            if (j < t.Count && t[j].IsOp("("))
-            {
-                int c = Match(t, j);
-                types = Split(t, j + 1, c).Select(a => ti.Cols.FirstOrDefault(x => x.Col.Equals(t[a.s].V, StringComparison.OrdinalIgnoreCase)).T).ToList();
-                j = c + 1;
-            }
-            else
-            {
-                types = ti.Cols.Where(x => x.Col != ti.Ident).Select(x => x.T).ToList();
-                if (ti.Ident != null) over[j - 1] = Q(ti.Name) + " (" + string.Join(", ", ti.Cols.Where(x => x.Col != ti.Ident).Select(x => Q(x.Col))) + ")";
-            }
+            int j = 2; string name = ObjName(t, ref j);
+            if (!ss.schema.TryGetValue(name, out var ti) || j >= t.Count || !t[j].IsOp("(")) return;
+            int close = Match(t, j);
+            var types = Split(t, j + 1, close).Select(a => ti.Cols.FirstOrDefault(x => x.Col.Equals(t[a.s].V, StringComparison.OrdinalIgnoreCase)).T).ToList();
+            j = close + 1;
             if (j >= t.Count || !t[j].Is("values")) return;
             for (j++; j < t.Count && t[j].IsOp("("); j++)
             {
@@ -588,7 +529,7 @@ sealed class Session : IDisposable
             for (int i = a; i < b; i++)
             {
                 var k = t[i];
-                if (over.TryGetValue(i, out var ov)) { O(ov); if (k.K != K.Str) i = SkipObj(i); continue; }
+                if (over.TryGetValue(i, out var ov)) { O(ov); continue; }
                 bool afterDot = i > a && t[i - 1].IsOp(".");
                 bool call = i + 1 < b && t[i + 1].IsOp("(");
                 switch (k.K)
@@ -600,10 +541,9 @@ sealed class Session : IDisposable
                         continue;
                     case K.Str: O(Lit(k.V)); continue;
                     case K.Num: O(k.V); continue;
-                    case K.Var: O(k.V.Equals("@@identity", StringComparison.OrdinalIgnoreCase) ? "last_insert_rowid()" : k.V); continue;
+                    case K.Var: O(k.V); continue;
                     case K.Op:
-                        if (k.V == ".") sb.Append('.');
-                        else O(k.V switch { "!<" => ">=", "!>" => "<=", _ => k.V });
+                        if (k.V == ".") sb.Append('.'); else O(k.V);
                         continue;
                 }
                 string w = k.V.ToLowerInvariant();
@@ -615,19 +555,14 @@ sealed class Session : IDisposable
                     switch (w)
                     {
                         case "isnull": O("ifnull"); continue;
-                        case "len": O("length"); continue;
-                        case "substring": O("substr"); continue;
-                        case "count_big": O("count"); continue;
-                        case "getdate": case "sysdatetime": O(Now); i = close; continue;
-                        case "getutcdate": O("strftime('%Y-%m-%d %H:%M:%f','now')"); i = close; continue;
-                        case "scope_identity": O("last_insert_rowid()"); i = close; continue;
+                        case "getdate": O(Now); i = close; continue;
                         case "object_id":
                             O(Lit(close == i + 3 ? t[i + 2].V.Split('.').Last().Trim('[', ']') : "")); i = close; continue;
                         case "cast":
                             {
                                 int asI = Split(t, i + 2, close).Count == 1 ? FindTop(i + 2, close, "as") : -1;
                                 if (asI < 0) throw new SqlErr(102, "Incorrect syntax near 'cast'.");
-                                O(CastTo(Translate(i + 2, asI), asI + 1, close, asI - (i + 2) == 1 && t[i + 2].K == K.Str));
+                                O(CastTo(Translate(i + 2, asI), asI + 1, close));
                                 i = close; continue;
                             }
                         case "convert":
@@ -638,30 +573,20 @@ sealed class Session : IDisposable
                                 var tt = TType.Parse(string.Concat(t.GetRange(args[0].s, args[0].e - args[0].s).Select(z => z.V)));
                                 if (tt != null && tt.IsString && args.Count > 2)
                                 {
-                                    string style = t[args[2].s].V;
-                                    x = style switch
-                                    {
-                                        "120" or "20" => $"substr({x},1,19)", "121" or "21" => $"substr({x},1,23)", "23" => $"substr({x},1,10)",
-                                        "108" or "8" => $"substr({x},12,8)", "112" => $"replace(substr({x},1,10),'-','')",
-                                        "111" => $"replace(substr({x},1,10),'-','/')", _ => x
-                                    };
+                                    if (t[args[2].s].V == "120") x = $"substr({x},1,19)";   // yyyy-mm-dd hh:mi:ss
                                     if (tt.Len > 0) x = $"substr({x},1,{tt.Len})";
                                     O(x);
                                 }
-                                else O(CastTo(x, args[0].s, args[0].e, args[1].e - args[1].s == 1 && t[args[1].s].K == K.Str));
+                                else O(CastTo(x, args[0].s, args[0].e));
                                 i = close; continue;
                             }
                     }
                 }
                 if (w == "sysobjects")
                 { O("(select name collate nocase as id, name, case type when 'table' then 'U' else 'V' end as xtype from sqlite_master where type in ('table','view'))"); continue; }
-                if (w == "delete" && i + 1 < b && !t[i + 1].Is("from")) { O("delete from"); continue; }
-                if (w == "insert" && i + 1 < b && !t[i + 1].Is("into")) { O("insert into"); continue; }
                 O(k.V);
             }
         }
-
-        int SkipObj(int i) { while (i + 2 < t.Count && t[i + 1].IsOp(".")) i += 2; return i; }
 
         int FindTop(int a, int b, string word)
         {
@@ -684,7 +609,6 @@ sealed class Session : IDisposable
             {
                 if (t[end].IsOp("(")) depth++;
                 else if (t[end].IsOp(")")) { if (depth == 0) break; depth--; }
-                else if (depth == 0 && (t[end].Is("union") || t[end].Is("except") || t[end].Is("intersect"))) break;
             }
             if (sb.Length > 0) sb.Append(' ');
             sb.Append(t[i + 1].Is("distinct") ? "select distinct" : "select");
@@ -693,7 +617,7 @@ sealed class Session : IDisposable
             return end;
         }
 
-        string CastTo(string x, int ts, int te, bool strLit)
+        string CastTo(string x, int ts, int te)
         {
             var tt = TType.Parse(string.Concat(t.GetRange(ts, te - ts).Select(z => z.V)));
             if (tt == null) return x;
@@ -701,9 +625,6 @@ sealed class Session : IDisposable
             {
                 case "float": case "real": return $"CAST({x} AS REAL)";
                 case "decimal": return $"ROUND(CAST({x} AS REAL), {tt.S})";
-                case "bit": return $"(CASE WHEN ({x}) IS NULL THEN NULL WHEN CAST({x} AS REAL) <> 0 THEN 1 ELSE 0 END)";
-                case "datetime": return strLit && TryDate(x.Trim('\''), out var d) ? Lit(d.ToString(DtFmt, Inv)) : x;
-                case "nvarchar": case "varchar": return $"CAST({x} AS TEXT)";
                 default: return $"CAST({x} AS INTEGER)";
             }
         }
@@ -730,27 +651,13 @@ sealed class Session : IDisposable
                 switch (k.K)
                 {
                     case K.Num:
-                        if (k.V.Contains('e') || k.V.Contains('E')) return new TType("float");
                         if (k.V.Contains('.')) { int sc = k.V.Length - k.V.IndexOf('.') - 1; return new TType("decimal", 0, (byte)Math.Max(k.V.Length - 1, 1), (byte)sc); }
                         return long.Parse(k.V, Inv) is >= int.MinValue and <= int.MaxValue ? new TType("int") : new TType("bigint");
                     case K.Str: return new TType("nvarchar", Math.Max(1, k.V.Length));
-                    case K.Var: return ss.vars.TryGetValue(k.V, out var v) ? ClrType(v) : null;
                     default: return k.Is("null") ? null : Name(k.V, busy);
                 }
             }
             if (e - s == 3 && t[s + 1].IsOp(".")) return Name(t[s + 2].V, busy);
-            if (k.Is("case"))
-            {
-                int th = FindTop(s + 1, e, "then");
-                if (th < 0) return null;
-                int end = th + 1, depth = 0;
-                for (; end < e; end++)
-                {
-                    if (t[end].IsOp("(")) depth++; else if (t[end].IsOp(")")) depth--;
-                    else if (depth == 0 && (t[end].Is("when") || t[end].Is("else") || t[end].Is("end"))) break;
-                }
-                return Infer(th + 1, end, busy);
-            }
             if (k.K == K.Word && t[s + 1].IsOp("(") && Match(t, s + 1) == e - 1)
             {
                 var args = Split(t, s + 2, e - 1);
@@ -758,26 +665,20 @@ sealed class Session : IDisposable
                 switch (k.V.ToLowerInvariant())
                 {
                     case "count": return new TType("int");
-                    case "count_big": return new TType("bigint");
-                    case "sum": case "avg":
+                    case "sum":
                         {
                             var a = A(0);
                             if (a == null) return null;
                             return a.Rank switch { >= 0 and <= 3 => new TType("int"), 5 => new TType("decimal", 0, 38, a.S), 6 => new TType("float"), _ => a };
                         }
-                    case "max": case "min": case "abs": case "round": case "floor": case "ceiling": return A(0);
-                    case "isnull": case "ifnull": case "coalesce": return A(0) ?? A(1);
+                    case "max": return A(0);
+                    case "isnull": return A(0) ?? A(1);
                     case "cast":
                         {
                             int asI = FindTop(s + 2, e - 1, "as");
                             return asI < 0 ? null : TType.Parse(string.Concat(t.GetRange(asI + 1, e - 1 - asI - 1).Select(z => z.V)));
                         }
                     case "convert": return args.Count > 0 ? TType.Parse(string.Concat(t.GetRange(args[0].s, args[0].e - args[0].s).Select(z => z.V))) : null;
-                    case "getdate": case "getutcdate": case "sysdatetime": return new TType("datetime");
-                    case "len": case "charindex": case "datediff": case "datepart": case "year": case "month": case "day": case "object_id": case "db_id":
-                        return new TType("int");
-                    case "upper": case "lower": case "ltrim": case "rtrim": case "substring": case "left": case "right": case "replace":
-                        return new TType("nvarchar", 4000);
                 }
             }
             return null;
@@ -806,13 +707,5 @@ sealed class Session : IDisposable
             if (hi.Kind == "decimal") return new TType("decimal", 0, 38, Math.Max(a.Kind == "decimal" ? a.S : (byte)0, b.Kind == "decimal" ? b.S : (byte)0));
             return hi;
         }
-
-        static TType ClrType(object v) => v switch
-        {
-            int or null => v == null ? null : new TType("int"),
-            long => new TType("bigint"), short => new TType("smallint"), byte => new TType("tinyint"), bool => new TType("bit"),
-            double => new TType("float"), float => new TType("real"), decimal m => new TType("decimal", 0, 38, (byte)((decimal.GetBits(m)[3] >> 16) & 0xFF)),
-            DateTime => new TType("datetime"), _ => new TType("nvarchar", 4000)
-        };
     }
 }

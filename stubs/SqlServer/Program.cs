@@ -2,7 +2,7 @@
 // Usage: SqlServer <port> <dataFolder> [<database>=<script.sql> ...]
 // Creates/updates the given databases by running the scripts, then listens on 127.0.0.1:<port>
 // and serves each client connection on its own thread: PRELOGIN (no TLS), LOGIN7, SQL batches,
-// RPC sp_executesql, transaction-manager requests and attention, answering with TDS tokens.
+// RPC sp_executesql and transaction-manager requests, answering with TDS tokens.
 using System.Net;
 using System.Net.Sockets;
 using System.Numerics;
@@ -94,9 +94,8 @@ sealed class TdsConn
         {
             while (true)
             {
-                var (type, status, data) = Read();
+                var (type, _, data) = Read();
                 if (data == null) break;
-                if ((status & 0x08) != 0) sess?.Reset();   // RESETCONNECTION: a pooled connection is reused
                 switch (type)
                 {
                     case 0x12: Send(new byte[] { 0, 0, 21, 0, 6, 1, 0, 27, 0, 1, 2, 0, 28, 0, 1, 4, 0, 29, 0, 1, 0xFF, 15, 0, 0x07, 0xD0, 0, 0, 2, 0, 0 }); break;
@@ -104,7 +103,6 @@ sealed class TdsConn
                     case 0x01: Request(false, s => { var r = new R(data); r.SkipAllHeaders(); sess.Execute(r.Utf16((data.Length - r.P) / 2), null, s); }); break;
                     case 0x03: Rpc(data); break;
                     case 0x0E: Tm(data); break;
-                    case 0x06: { var w = new W(); Done(w, 0xFD, 0x20, 0, 0); Send(w.ToArray()); break; }
                 }
             }
         }
@@ -232,7 +230,7 @@ sealed class TdsConn
         byte t = r.U8();
         switch (t)
         {
-            case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x24:   // INTN, BITN, FLTN, DATETIMN, GUID
+            case 0x26: case 0x68: case 0x6D: case 0x6F:   // INTN, BITN, FLTN, DATETIMN
                 {
                     r.U8(); int l = r.U8();
                     if (l == 0) return null;
@@ -240,43 +238,15 @@ sealed class TdsConn
                     return t switch
                     {
                         0x68 => b[0] != 0,
-                        0x6D => l == 4 ? BitConverter.ToSingle(b) : BitConverter.ToDouble(b),
-                        0x24 => new Guid(b).ToString(),
-                        0x6F => l == 4 ? new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b, 2))
-                                       : DateTime300(BitConverter.ToInt32(b), BitConverter.ToUInt32(b, 4)),
+                        0x6D => BitConverter.ToDouble(b),
+                        0x6F => DateTime300(BitConverter.ToInt32(b), BitConverter.ToUInt32(b, 4)),
                         _ => l switch { 1 => b[0], 2 => BitConverter.ToInt16(b), 4 => BitConverter.ToInt32(b), _ => (object)BitConverter.ToInt64(b) }
                     };
                 }
-            case 0x30: return r.U8();
-            case 0x34: return (short)r.U16();
-            case 0x38: return (int)r.U32();
-            case 0x7F: return (long)r.U64();
-            case 0x32: return r.U8() != 0;
-            case 0x3E: return BitConverter.Int64BitsToDouble((long)r.U64());
-            case 0x6A: case 0x6C:   // DECIMALN, NUMERICN
-                {
-                    r.U8(); r.U8(); byte scale = r.U8(); int l = r.U8();
-                    if (l == 0) return null;
-                    bool pos = r.U8() == 1;
-                    var mag = new BigInteger(r.Bytes(l - 1), isUnsigned: true);
-                    decimal v = (decimal)mag / (decimal)BigInteger.Pow(10, scale);
-                    return pos ? v : -v;
-                }
-            case 0x28: { int l = r.U8(); return l == 0 ? null : Date3(r.Bytes(3)); }   // DATEN
-            case 0x2A:   // DATETIME2N
-                {
-                    byte scale = r.U8(); int l = r.U8();
-                    if (l == 0) return null;
-                    var b = r.Bytes(l);
-                    var tb = new byte[8]; Array.Copy(b, tb, l - 3);
-                    long ticks = BitConverter.ToInt64(tb) * (long)Math.Pow(10, 7 - scale);
-                    return Date3(b[(l - 3)..]).AddTicks(ticks);
-                }
-            case 0xE7: case 0xA7: case 0xEF: case 0xAF: case 0xA5: case 0xAD:   // (N)VARCHAR, (N)CHAR, VARBINARY, BINARY
+            case 0xE7:   // NVARCHAR
                 {
                     int max = r.U16();
-                    bool text = t != 0xA5 && t != 0xAD;
-                    if (text) r.Bytes(5);
+                    r.Bytes(5);
                     byte[] b;
                     if (max == 0xFFFF)
                     {
@@ -292,23 +262,12 @@ sealed class TdsConn
                         if (l == 0xFFFF) return null;
                         b = r.Bytes(l);
                     }
-                    if (!text) return b;
-                    return t is 0xE7 or 0xEF ? Encoding.Unicode.GetString(b) : Encoding.Latin1.GetString(b);
-                }
-            case 0x63: case 0x23:   // NTEXT, TEXT
-                {
-                    r.U32(); r.Bytes(5);
-                    int tp = r.U8();
-                    if (tp == 0) return null;
-                    r.Bytes(tp + 8);
-                    var b = r.Bytes((int)r.U32());
-                    return t == 0x63 ? Encoding.Unicode.GetString(b) : Encoding.Latin1.GetString(b);
+                    return Encoding.Unicode.GetString(b);
                 }
         }
         throw new SqlErr(8016, $"The incoming RPC request has a parameter of TDS type 0x{t:X2} that is not supported.");
     }
 
-    static DateTime Date3(byte[] b) => new DateTime(1, 1, 1).AddDays(b[0] | b[1] << 8 | b[2] << 16);
     static DateTime DateTime300(int days, uint t) =>
         new DateTime(1900, 1, 1).AddDays(days).AddMilliseconds(Math.Round(t * 10 / 3.0));
 
@@ -371,7 +330,6 @@ sealed class TdsConn
                 {
                     case "int": w.U8(0x26).U8(4); break;
                     case "bigint": w.U8(0x26).U8(8); break;
-                    case "smallint": w.U8(0x26).U8(2); break;
                     case "tinyint": w.U8(0x26).U8(1); break;
                     case "bit": w.U8(0x68).U8(1); break;
                     case "float": w.U8(0x6D).U8(8); break;
@@ -409,7 +367,6 @@ sealed class TdsConn
             {
                 case "int": w.U8(4).U32((int)v); break;
                 case "bigint": w.U8(8).U64((long)v); break;
-                case "smallint": w.U8(2).U16((short)v); break;
                 case "tinyint": w.U8(1).U8((byte)v); break;
                 case "bit": w.U8(1).U8((bool)v ? 1 : 0); break;
                 case "float": w.U8(8).Bytes(BitConverter.GetBytes((double)v)); break;

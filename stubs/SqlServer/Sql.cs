@@ -1,5 +1,5 @@
 // Stand-in for SQL Server (for the project's tests and start): T-SQL side.
-// Splits a T-SQL text into tokens and statements, evaluates IF / BEGIN..END / DECLARE / SET itself,
+// Splits a T-SQL text into tokens and statements, evaluates IF / BEGIN..END itself,
 // and translates the rest into SQLite SQL (brackets, dbo., TOP, ISNULL, GETDATE, CAST/CONVERT, sysobjects,
 // CREATE TABLE with T-SQL types and options, ...). It also works out the SQL Server type of result columns.
 using System.Globalization;
@@ -16,7 +16,6 @@ sealed class Tok
     public bool Is(string w) => K == K.Word && string.Equals(V, w, StringComparison.OrdinalIgnoreCase);
     public bool IsOp(string o) => K == K.Op && V == o;
     public bool IsName => K == K.Word || K == K.Quoted;
-    public override string ToString() => V;
 }
 
 /// <summary>An error to report to the client as an ERROR token.</summary>
@@ -26,15 +25,14 @@ sealed class SqlErr : Exception
     public SqlErr(int number, string msg, byte cls = 16) : base(msg) { Number = number; Class = cls; }
 }
 
-/// <summary>A SQL Server column type: int, bigint, smallint, tinyint, bit, decimal, float, real, nvarchar, varchar, datetime.</summary>
+/// <summary>A SQL Server column type: int, bigint, tinyint, bit, decimal, float, real, nvarchar, varchar, datetime.</summary>
 sealed class TType
 {
     public string Kind; public int Len; public byte P, S;   // Len: characters of a string type, -1 = max
     public TType(string kind, int len = 0, byte p = 0, byte s = 0) { Kind = kind; Len = len; P = p; S = s; }
     public bool IsString => Kind == "nvarchar" || Kind == "varchar";
     public bool IsNumber => !IsString && Kind != "datetime";
-    public int Rank => Kind switch { "bit" => 0, "tinyint" => 1, "smallint" => 2, "int" => 3, "bigint" => 4, "decimal" => 5, "real" => 6, "float" => 7, _ => -1 };
-    public override string ToString() => Kind + (IsString ? $"({Len})" : Kind == "decimal" ? $"({P},{S})" : "");
+    public int Rank => Kind switch { "bit" => 0, "tinyint" => 1, "int" => 3, "bigint" => 4, "decimal" => 5, "real" => 6, "float" => 7, _ => -1 };
 
     /// <summary>Reads a declared type such as "nvarchar(50)", "decimal(16,2)", "varchar(max)" (also -1 for max).</summary>
     public static TType Parse(string decl)
@@ -48,17 +46,9 @@ sealed class TType
         switch (name)
         {
             case "int": case "integer": return new TType("int");
-            case "bigint": case "tinyint": case "smallint": case "bit": case "real": case "datetime": return new TType(name);
-            case "datetime2": case "smalldatetime": case "date": return new TType("datetime");
-            case "decimal": case "numeric": case "dec": return new TType("decimal", 0, (byte)A(0, 18), (byte)A(1, 0));
-            case "money": return new TType("decimal", 0, 19, 4);
-            case "smallmoney": return new TType("decimal", 0, 10, 4);
-            case "float": case "double": return A(0, 53) <= 24 ? new TType("real") : new TType("float");
-            case "nvarchar": case "nchar": return new TType("nvarchar", A(0, 1));
-            case "ntext": case "xml": return new TType("nvarchar", -1);
-            case "varchar": case "char": return new TType("varchar", A(0, 1));
-            case "text": return new TType("varchar", -1);
-            case "uniqueidentifier": return new TType("nvarchar", 36);
+            case "bigint": case "tinyint": case "bit": case "real": case "float": case "datetime": return new TType(name);
+            case "decimal": return new TType("decimal", 0, (byte)A(0, 18), (byte)A(1, 0));
+            case "nvarchar": case "varchar": return new TType(name, A(0, 1));
             default: return null;
         }
     }
@@ -66,7 +56,7 @@ sealed class TType
 
 abstract class Stmt { }
 sealed class Simple : Stmt { public List<Tok> T; public Simple(List<Tok> t) { T = t; } }
-sealed class IfStmt : Stmt { public List<Tok> Cond; public Stmt Then, Else; }
+sealed class IfStmt : Stmt { public List<Tok> Cond; public Stmt Then; }
 sealed class Block : Stmt { public List<Stmt> Body = new(); }
 
 static class TSql
@@ -76,8 +66,7 @@ static class TSql
     public const string Now = "strftime('%Y-%m-%d %H:%M:%f','now','localtime')";
 
     static readonly HashSet<string> Starts = new(StringComparer.OrdinalIgnoreCase)
-    { "select", "insert", "update", "delete", "if", "else", "begin", "end", "create", "alter", "exec", "execute",
-      "truncate", "declare", "set", "commit", "rollback", "drop", "use" };
+    { "select", "insert", "update", "delete", "if", "begin", "end", "create", "alter", "exec", "truncate" };
     static readonly HashSet<string> NotAlias = new(StringComparer.OrdinalIgnoreCase)
     { "end", "null", "distinct", "all", "as", "and", "or", "not", "is", "in", "like", "between", "then", "else", "when", "case", "asc", "desc" };
 
@@ -91,9 +80,8 @@ static class TSql
             char c = s[i], d = i + 1 < n ? s[i + 1] : '\0';
             if (char.IsWhiteSpace(c)) { i++; continue; }
             if (c == '-' && d == '-') { while (i < n && s[i] != '\n') i++; continue; }
-            if (c == '/' && d == '*') { int e = s.IndexOf("*/", i + 2, StringComparison.Ordinal); i = e < 0 ? n : e + 2; continue; }
             if ((c == 'N' || c == 'n') && d == '\'') { i++; c = '\''; }
-            if (c == '\'' || c == '[' || c == '"')
+            if (c == '\'' || c == '[')
             {
                 char close = c == '[' ? ']' : c;
                 var sb = new StringBuilder(); i++;
@@ -110,18 +98,16 @@ static class TSql
             if (char.IsDigit(c) || (c == '.' && char.IsDigit(d)))
             {
                 while (i < n && (char.IsDigit(s[i]) || s[i] == '.')) i++;
-                if (i < n && (s[i] == 'e' || s[i] == 'E') && i + 1 < n && (char.IsDigit(s[i + 1]) || ((s[i + 1] == '-' || s[i + 1] == '+') && i + 2 < n && char.IsDigit(s[i + 2]))))
-                { i += 2; while (i < n && char.IsDigit(s[i])) i++; }
                 r.Add(new Tok(K.Num, s[st..i])); continue;
             }
-            if (char.IsLetter(c) || c == '_' || c == '#' || c == '@')
+            if (char.IsLetter(c) || c == '_' || c == '@')
             {
                 i++;
-                while (i < n && (char.IsLetterOrDigit(s[i]) || s[i] == '_' || s[i] == '$' || s[i] == '#' || s[i] == '@')) i++;
+                while (i < n && (char.IsLetterOrDigit(s[i]) || s[i] == '_' || s[i] == '@')) i++;
                 r.Add(new Tok(c == '@' ? K.Var : K.Word, s[st..i])); continue;
             }
             string two = i + 1 < n ? s.Substring(i, 2) : "";
-            if (two is "<=" or ">=" or "<>" or "!=" or "!<" or "!>" or "||") { r.Add(new Tok(K.Op, two)); i += 2; continue; }
+            if (two is "<=" or ">=" or "<>" or "!=") { r.Add(new Tok(K.Op, two)); i += 2; continue; }
             r.Add(new Tok(K.Op, c.ToString())); i++;
         }
         return r;
@@ -160,7 +146,7 @@ static class TSql
         while (p < t.Count)
         {
             if (t[p].IsOp(";")) { p++; continue; }
-            if (t[p].Is("end") || t[p].Is("else")) throw new SqlErr(156, $"Incorrect syntax near the keyword '{t[p].V}'.");
+            if (t[p].Is("end")) throw new SqlErr(156, $"Incorrect syntax near the keyword '{t[p].V}'.");
             r.Add(One(t, ref p));
         }
         return r;
@@ -182,12 +168,9 @@ static class TSql
                 else if (depth == 0 && t[p].K == K.Word && Starts.Contains(t[p].V) && !t[p - 1].IsOp(".")) break;
             }
             if (p == s) throw new SqlErr(102, "Incorrect syntax near 'if'.");
-            var f = new IfStmt { Cond = t.GetRange(s, p - s), Then = One(t, ref p) };
-            int q = p; while (q < t.Count && t[q].IsOp(";")) q++;
-            if (q < t.Count && t[q].Is("else")) { p = q + 1; f.Else = One(t, ref p); }
-            return f;
+            return new IfStmt { Cond = t.GetRange(s, p - s), Then = One(t, ref p) };
         }
-        if (k.Is("begin") && !(p + 1 < t.Count && (t[p + 1].Is("tran") || t[p + 1].Is("transaction"))))
+        if (k.Is("begin"))
         {
             p++; var b = new Block();
             while (true)
@@ -198,10 +181,10 @@ static class TSql
                 b.Body.Add(One(t, ref p));
             }
         }
-        if (k.Is("end") || k.Is("else")) throw new SqlErr(156, $"Incorrect syntax near the keyword '{k.V}'.");
+        if (k.Is("end")) throw new SqlErr(156, $"Incorrect syntax near the keyword '{k.V}'.");
         // a simple statement runs to the next statement-start keyword at the top level
         int start = p; string head = k.V.ToLowerInvariant(); p++;
-        int dp = 0, cases = 0; bool sawSel = head == "select", sawValues = false, sawSet = false;
+        int dp = 0; bool sawSel = head == "select", sawValues = false;
         for (; p < t.Count; p++)
         {
             var x = t[p];
@@ -210,14 +193,10 @@ static class TSql
             if (dp > 0) continue;
             if (x.IsOp(";")) break;
             if (x.K != K.Word) continue;
-            if (x.Is("case")) { cases++; continue; }
-            if (x.Is("end") && cases > 0) { cases--; continue; }
             if (x.Is("values")) sawValues = true;
             var prev = t[p - 1];
             if (!Starts.Contains(x.V) || prev.IsOp(".")) continue;
-            if (x.Is("select") && (prev.Is("union") || prev.Is("all") || prev.Is("except") || prev.Is("intersect"))) continue;
             if (x.Is("select") && head == "insert" && !sawValues && !sawSel) { sawSel = true; continue; }
-            if (x.Is("set") && head == "update" && !sawSet) { sawSet = true; continue; }
             break;
         }
         return new Simple(t.GetRange(start, p - start));
@@ -236,8 +215,7 @@ static class TSql
             var x = t[k];
             if (x.IsOp("(")) depth++;
             else if (x.IsOp(")")) { if (depth == 0) break; depth--; }
-            else if (depth == 0 && x.K == K.Word && (x.Is("from") || x.Is("into") || x.Is("where") || x.Is("union") || x.Is("order") || x.Is("group")
-                     || x.Is("having") || x.Is("except") || x.Is("intersect"))) break;
+            else if (depth == 0 && x.K == K.Word && (x.Is("from") || x.Is("where") || x.Is("order") || x.Is("group"))) break;
             else if (depth == 0 && x.IsOp(",")) { items.Add(MakeItem(t, s, k)); s = k + 1; }
         }
         if (k > s) items.Add(MakeItem(t, s, k));
@@ -258,17 +236,16 @@ static class TSql
         return it;
     }
 
-    /// <summary>Skips "select [distinct|all] [top n | top (n)]"; returns the index of the first item.</summary>
+    /// <summary>Skips "select [distinct] [top n | top (n)]"; returns the index of the first item.</summary>
     public static int SkipSelectHead(List<Tok> t, int sel, out int topS, out int topE)
     {
         int j = sel + 1; topS = topE = -1;
-        if (j < t.Count && (t[j].Is("distinct") || t[j].Is("all"))) j++;
+        if (j < t.Count && t[j].Is("distinct")) j++;
         if (j < t.Count && t[j].Is("top"))
         {
             j++;
             if (j < t.Count && t[j].IsOp("(")) { int c = Match(t, j); topS = j + 1; topE = c; j = c + 1; }
             else { topS = j; topE = j + 1; j++; }
-            if (j < t.Count && t[j].Is("percent")) j++;
         }
         return j;
     }
