@@ -68,10 +68,12 @@ namespace Tests
             string menu = File.ReadAllText(XmlFile("menu.xml"));
             try
             {
-                File.WriteAllText(XmlFile("menu.xml"), menu.Replace("</Menus>", "<Item MenuNo=\"M09\" MenuText=\"风机\" Type=\"0\" Sort=\"9\" IsValid=\"1\" Features=\"B\" /></Menus>"));
+                File.WriteAllText(XmlFile("menu.xml"), menu.Replace("</Menus>", "<Item MenuNo=\"M08\" MenuText=\"x\" Type=\"0\" Sort=\"8\" /><Item MenuNo=\"M09\" MenuText=\"风机\" Type=\"0\" Sort=\"9\" IsValid=\"1\" Features=\"B\" /></Menus>"));
                 Dictionary<string, string> fan = new Dictionary<string, string>(Support.Config) { ["FanSupplySystem"] = "Y" };
                 Assert.DoesNotContain(((List<MenuParamModel>)plugins.Action("MenuData").Action()), m => m.MenuNo == "M09");
                 Assert.Contains(((List<MenuParamModel>)new MenuRole.Menu.MenuData(fan).Action()), m => m.MenuNo == "M09");
+                // 全部菜单：没有 IsValid 的菜单项及其后的菜单项都在
+                Assert.Equal(new[] { "M08", "M09" }, new MenuRole.Menu.MenuCommon().GetAllMenus().Select(m => m.MenuNo).Where(n => n == "M08" || n == "M09"));
             }
             finally
             {
@@ -153,7 +155,7 @@ namespace Tests
         public void CreateAndEditARole()
         {
             Start.Plugins plugins = Support.Compose("LanteBex");
-            Support.Execute("insert into t_SYS_UserGroupPermission (UserGroupNo, AuthNo, ParentAuthNo, AuthType, IsDisplay, IsEnable) values (@s0, @s1, @s2, 1, @s3, @s4)", "@s0", "default", "@s1", "MI051301", "@s2", "M05", "@s3", "1", "@s4", "1");
+            Support.Execute("insert into t_SYS_UserGroupPermission (UserGroupNo, MenuNo, AuthNo, ParentAuthNo, AuthType, IsDisplay, IsEnable) values (@s0, @s1, @s1, @s2, 1, @s3, @s4)", "@s0", "default", "@s1", "MI051301", "@s2", "M05", "@s3", "1", "@s4", "1");
             using (frm_UserAGroup form = Support.Open<frm_UserAGroup>(plugins, "MI051305"))
             {
                 Support.Get<TextBox>(form, "txtGroupNo").Text = "shift-a";
@@ -163,6 +165,7 @@ namespace Tests
             Assert.Equal("早班", Support.Scalar("select UserGroupNameText from t_SYS_UserGroup where UserGroupNo = @s0", "@s0", "shift-a"));
             // 新角色带有默认角色的权限
             Assert.Equal("M05", Support.Scalar("select ParentAuthNo from t_SYS_UserGroupPermission where UserGroupNo = @s0 and AuthNo = @s1", "@s0", "shift-a", "@s1", "MI051301"));
+            Assert.Equal("MI051301", Support.Scalar("select MenuNo from t_SYS_UserGroupPermission where UserGroupNo = @s0 and AuthNo = @s1", "@s0", "shift-a", "@s1", "MI051301"));
 
             // 在角色权限管理的角色框中修改角色，保存后角色框重新加载（停用的角色不再列出）
             using (frm_GroupAuthUser form = Support.Open<frm_GroupAuthUser>(plugins, "MI051304"))
@@ -219,6 +222,20 @@ namespace Tests
                 Assert.Null(Display("MI05130101"));
                 Assert.False(Node(menus, "MI051301").Checked);
             }
+
+            // 非开发者的权限无法筛选时（菜单行没有 AuthNo）不列出任何菜单
+            Support.Execute("insert into t_SYS_UserGroupPermission (UserGroupNo, MenuNo, CreateTime) values (@s0, @s1, getdate())", "@s0", "level-3", "@s1", "M05");
+            try
+            {
+                using (frm_GroupAuthUser form = Support.Open<frm_GroupAuthUser>(Support.Compose("level-3"), "MI051304"))
+                {
+                    Assert.Empty(Support.Get<TreeView>(form, "atMenu").Nodes);
+                }
+            }
+            finally
+            {
+                Support.Execute("delete from t_SYS_UserGroupPermission where UserGroupNo = @s0 and AuthNo is null", "@s0", "level-3");
+            }
         }
 
         [Fact]
@@ -269,6 +286,13 @@ namespace Tests
                 Assert.Equal("Users", form.Text);
                 Assert.Equal("Add", Support.Get<ToolStripMenuItem>(form, "tsmiUserAdd").Text);
                 Assert.Equal("Login name", Support.Get<DataGridView>(form, "dgvUser").Columns["UserName"].HeaderText);
+            }
+            // 译文中的 \r\n 显示为换行
+            Dictionary<string, System.Collections.Hashtable> languages = Start.Program.ReadLanguages();
+            languages["2"]["W0616"] = @"Save\r\nrole";
+            using (frm_UserAGroup form = Support.Open<frm_UserAGroup>(Start.Program.Compose(english, languages, "LanteBex"), "MI051305"))
+            {
+                Assert.Equal("Save\r\nrole", Support.Get<Button>(form, "btnOK").Text);
             }
         }
 

@@ -88,7 +88,8 @@ namespace AxZKFPEngXControl
             OnEnroll?.Invoke(this, new IZKFPEngXEvents_OnEnrollEvent(same));
         }
 
-        public int InitEngine() { running = true; return 0; }
+        // An ActiveX control is used on the thread that created it.
+        public int InitEngine() { if (InvokeRequired) throw new InvalidOperationException("cross-thread call"); running = true; return 0; }
         public void EndEngine() { running = false; IsRegister = false; caches.Clear(); }
 
         // EnrollIndex - 1 is the number of presses still needed.
@@ -102,7 +103,7 @@ namespace AxZKFPEngXControl
         public void PrintImageAt(int hdc, int x, int y, int width, int height) { }
 
         public int CreateFPCacheDB() { caches[++lastHandle] = new Dictionary<int, string>(); return lastHandle; }
-        public void FreeFPCacheDB(int handle) { caches[handle].Clear(); }
+        public void FreeFPCacheDB(int handle) { caches.Remove(handle); }
 
         public int AddRegTemplateToFPCacheDB(int handle, int fpid, object fingerTemplate)
         {

@@ -354,6 +354,7 @@ namespace MenuRole.DAL
             sb.AppendFormat(@"
                                  insert into [t_SYS_UserGroupPermission] (
                                     [UserGroupNo]                                  
+                                   ,[MenuNo]
                                    ,[AuthNo]
                                    ,[ParentAuthNo]
                                    ,[CreateTime]
@@ -363,6 +364,7 @@ namespace MenuRole.DAL
                                    ,[RoleNo]
                                     ) select 
                                     '{0}'                                                                 
+                                   ,[MenuNo]
                                    ,[AuthNo]
                                    ,[ParentAuthNo]
                                    ,[CreateTime]

@@ -674,11 +674,10 @@ namespace MenuRole.DAL
 
             sb.Clear();
             result.Clear();
-            // Unlike the old initialiser, this checks for the name 'default' rather than the
-            // IsDefault flag. A different group already flagged as default does not stop this one
-            // from being created with IsDefault=1 as well.
+            // Like the old initialiser, a group already flagged as default, whatever its name,
+            // stops this one from being created with IsDefault=1 as well.
             sb.AppendLine(@"
-              if (select count(*) from t_SYS_UserGroup where UserGroupNo = 'default') < 1
+              if (select count(*) from t_SYS_UserGroup where UserGroupNo = 'default' or IsDefault = 1) < 1
                 begin
                     -- 不存在用户组default，新建default用户组
                      insert into t_SYS_UserGroup (
@@ -982,10 +981,9 @@ namespace MenuRole.DAL
                     ", SqlText(menu.Name.ToLower()));
                 result.Add(sb.ToString());
                 sqlGenUserGroupAuth = "";
-                // The filter collects every MenuAuth entry with this name. If a name appears twice
-                // in MenuAuth, the loop reaches it twice and its permission rows are written
-                // twice.
-                AuthAdd = MenuAuth.Where(w => w.Name.ToLower() == menu.Name.ToLower()).ToList();
+                // Each visit writes the rows of this entry only, so a name that appears twice in
+                // MenuAuth has the rows of both entries written once.
+                AuthAdd = new List<MenuAuthModel>() { menu };
                 sqlUserGroupAuth(AuthAdd, ref sqlGenUserGroupAuth, menu.Name.ToLower(), string.Empty);
                 result.Add(sqlGenUserGroupAuth);
             }

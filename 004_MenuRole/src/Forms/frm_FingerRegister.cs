@@ -141,8 +141,8 @@ namespace MenuRole.Forms
                 // poor-quality message and does not advance the count.
                 if (e.aQuality == 0)
                 {
-                    // With three presses required and EnrollIndex at 2, this shows 3 presses
-                    // expected and 3 - (2 - 1) = 2 still needed.
+                    // EnrollIndex - 1 presses are still needed: with three presses required and
+                    // EnrollIndex at 2, this shows 3 - (2 - 1) = 2 made and 1 still needed.
                     strMsg = string.Format(GetWordByCode("W1183", "已登记{1}次,需再按指纹{2}次"),
                     axZKFPEngX1.EnrollCount, (axZKFPEngX1.EnrollCount - (axZKFPEngX1.EnrollIndex - 1)), (axZKFPEngX1.EnrollIndex - 1).ToString());
                 }
@@ -189,10 +189,10 @@ namespace MenuRole.Forms
                             ufm.Notes = txtNotes.Text.Trim();
                             int id = 0;
                             // The database insert runs before the cache add so the ID it returns
-                            // can key the new cache entry; if the insert fails, id stays 0 and the
-                            // cache add still runs.
+                            // can key the new cache entry; if the insert fails, the cache add is
+                            // skipped.
                             bool blnOk = b_Login.AddUserFinger(ufm,ref id);
-                            bool blnDbOk = AddRegTemplateStrToFPCacheDB(fpcHandle, id, sTemplate);
+                            bool blnDbOk = blnOk && AddRegTemplateStrToFPCacheDB(fpcHandle, id, sTemplate);
                             // Success is reported, and the calling screen notified, only when both
                             // the database row and the cache entry were added.
                             if (blnOk && blnDbOk)
@@ -240,7 +240,8 @@ namespace MenuRole.Forms
                 BackgroundWorker worker = new BackgroundWorker();
                 worker.DoWork += new DoWorkEventHandler((send, args) =>
                 {
-                    blnSensorConnect = FingerSensorConnect();
+                    // 读头控件在界面线程上初始化并挂接事件
+                    blnSensorConnect = (bool)axZKFPEngX1.Invoke(new Func<bool>(FingerSensorConnect));
                 });
                 worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler((send, args) =>
                 {
@@ -353,9 +354,10 @@ namespace MenuRole.Forms
             bool blnOk = false;
             try
             {
-                // Clears the cache before reloading so rebuilt contents match the database;
-                // loading stops at the first template the engine rejects and returns false.
+                // Frees the cache and creates a new one before reloading so rebuilt contents match
+                // the database; loading stops at the first template the engine rejects and returns false.
                 axZKFPEngX1.FreeFPCacheDB(fpcHandle);
+                fpcHandle = axZKFPEngX1.CreateFPCacheDB();
                 foreach (int keyFpid in dicFingerTemp.Keys)
                 {
                     blnOk = AddRegTemplateToFPCacheDB(fpcHandle, keyFpid, dicFingerTemp[keyFpid]);

@@ -107,6 +107,7 @@ namespace MenuRole.Forms
             }
             catch (Exception ex)
             {
+                menuList = new List<MenuParamModel>();
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.DMS_BC);
             }
         }
@@ -144,6 +145,7 @@ namespace MenuRole.Forms
             }
             catch (Exception ex)
             {
+                menuXmlList.Clear();
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.DMS_BC);
             }
         }
@@ -411,7 +413,8 @@ namespace MenuRole.Forms
                         {
                             GetNextAuthList(this.menuList, childNode.MenuNo, ref authModelList);
                         }
-                        GetLowerAuthList(childNode, ref authModelList);
+                        else
+                            GetLowerAuthList(childNode, ref authModelList);
                     }
                 }
             }
@@ -624,7 +627,8 @@ namespace MenuRole.Forms
                         {
                             GetNextAuthEnableList(this.menuList, childNode.MenuNo, ref authModelList);
                         }
-                        GetLowerAuthEnableList(childNode, ref authModelList);
+                        else
+                            GetLowerAuthEnableList(childNode, ref authModelList);
                     }
                 }
             }

@@ -77,6 +77,7 @@ namespace MenuRole.Forms
                     if (!b_Login.Reset())
                     {
                         MessageBox.Show("恢复出厂设置失败");
+                        return;
                     }
                     MenuCommon menuCom = new MenuCommon();
 

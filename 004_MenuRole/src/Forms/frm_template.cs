@@ -134,7 +134,7 @@ namespace MenuRole.Forms
             // Lookups always use the form's Name, not the parent's, so nested controls are keyed
             // by form and control name only.
             text = GetWordTextByFormControlName(this.Name, name);
-            ctl.Text = string.IsNullOrEmpty(text) ? ctl.Text : text;
+            ctl.Text = string.IsNullOrEmpty(text) ? ctl.Text : text.Replace("\\r\\n", "\r\n");
 
             foreach (Control childCtl in ctl.Controls)
             {
@@ -212,7 +212,7 @@ namespace MenuRole.Forms
                     case "ContextMenuStrip":
                         //右键菜单
                         ContextMenuStrip csMenu = (ContextMenuStrip)fieldInfos[i].GetValue(this);
-                        foreach (ToolStripMenuItem item in csMenu.Items)
+                        foreach (ToolStripItem item in csMenu.Items)
                         {
                             string text = GetWordTextByFormControlName(this.Name, item.Name);
 

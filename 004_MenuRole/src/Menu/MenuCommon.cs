@@ -289,9 +289,10 @@ namespace MenuRole.Menu
                     {
                         mpm.Sort = iSort;
                     }
-                    // Reads IsValid without a null check; an element without it throws, and the
-                    // catch ends this level early.
-                    mpm.IsValid = el.Attribute("IsValid").Value;
+                    if (el.Attribute("IsValid") != null)
+                    {
+                        mpm.IsValid = el.Attribute("IsValid").Value;
+                    }
                     int iType;
                     if (el.Attribute("Type") != null
                         && int.TryParse(el.Attribute("Type").Value, out iType)
@@ -331,9 +332,7 @@ namespace MenuRole.Menu
                 // Type "1" reads the menu file and treats every entry as displayed and enabled;
                 // any other value reads the permission file with its own flags.
                 string fullMenuPath = xmlType == "1" ? xmlFilePathMenu : xmlFilePathMenuAuth;
-                // Existence is checked on the permission file even when type "1" loads the menu
-                // file, so the menu file is read only while menuAuth.xml exists.
-                if (File.Exists(xmlFilePathMenuAuth))
+                if (File.Exists(fullMenuPath))
                 {
                     XDocument xdoc = XDocument.Load(fullMenuPath);
                     if (xdoc != null)
