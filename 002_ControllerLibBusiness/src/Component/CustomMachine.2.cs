@@ -28,7 +28,7 @@ namespace ControllerLib.Business.Component
 
                 // A scale type with no matching scale, or with no work order being measured, ends
                 // in the log of the else branch.
-                ScaleEx Scale = HostScales.Where(sp => sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
+                ScaleEx Scale = HostScales.Where(sp => sp != null && sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
                 if (Scale != null && Scale.MeasuringSection != null && !string.IsNullOrWhiteSpace(Scale.MeasuringSection.WorkOrderNo))
                 {
                     Scale.MeasuringSection.SectionProductionEnum = SectionProductionEnum.Complete;
@@ -115,7 +115,7 @@ namespace ControllerLib.Business.Component
         {
             try
             {
-                ScaleEx Scale = HostScales.Where(sp => sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
+                ScaleEx Scale = HostScales.Where(sp => sp != null && sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
                 // A middle-bucket scale empties into its bucket through MiddleDischargeRun. Any
                 // other scale discharges directly.
                 if (Scale.ScaleProperty.IsMiddleScale)
@@ -147,7 +147,7 @@ namespace ControllerLib.Business.Component
                 Common.Log.GetIns().WriteReadmeLog(arrLog, LogType.PLCBusiness, ScaleProperty.ScaleType.ToString());
 
 
-                ScaleEx Scale = HostScales.Where(sp => sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
+                ScaleEx Scale = HostScales.Where(sp => sp != null && sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
                 if (Scale != null && Scale.MeasuringSection != null && !string.IsNullOrWhiteSpace(Scale.MeasuringSection.WorkOrderNo))
                 {
 
@@ -246,7 +246,7 @@ namespace ControllerLib.Business.Component
                 arrLog.Add("检重完成");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, LogType.PLCBusiness, ScaleProperty.ScaleType.ToString());
 
-                ScaleEx Scale = HostScales.Where(sp => sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
+                ScaleEx Scale = HostScales.Where(sp => sp != null && sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
                 if (Scale != null && Scale.MeasuringSection != null && !string.IsNullOrWhiteSpace(Scale.MeasuringSection.WorkOrderNo))
                 {
                     WorkOrderModel CuttentWorkOder = listWorkOrders.Where(wps => wps.WorkOrderNo == Scale.MeasuringSection.WorkOrderNo).FirstOrDefault();
@@ -339,7 +339,7 @@ namespace ControllerLib.Business.Component
         {
             try
             {
-                ScaleEx Scale = HostScales.Where(sp => sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
+                ScaleEx Scale = HostScales.Where(sp => sp != null && sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
                 if (Scale != null)
                 {
                     // Discharge is flagged complete only for a held section that names a work

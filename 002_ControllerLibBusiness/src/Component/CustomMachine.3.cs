@@ -348,7 +348,7 @@ namespace ControllerLib.Business.Component
                                     // Only the first host scale with a matching ScaleType is used.
                                     // If none matches, this scale discharge is skipped without a
                                     // log entry.
-                                    Scales.ScaleEx DischargeScale = HostScales.Where(sp => sp.ScaleProperty.ScaleType == ItemDischarge.ScaleType).FirstOrDefault();
+                                    Scales.ScaleEx DischargeScale = HostScales.Where(sp => sp != null && sp.ScaleProperty.ScaleType == ItemDischarge.ScaleType).FirstOrDefault();
 
                                     // The line index is 1 for Lines[0] and 2 for Lines[1] on a
                                     // multi-line station, and 0 on a single line. It also stays 0

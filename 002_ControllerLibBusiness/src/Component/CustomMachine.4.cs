@@ -360,7 +360,7 @@ namespace ControllerLib.Business.Component
                 if (HostScales != null)
                 {
                     //磅秤的阀门打开则为配料中
-                    int currentState = HostScales.Count(se => se.ConduitStateValues.Any(v => v.Value));
+                    int currentState = HostScales.Count(se => se != null && se.ConduitStateValues.Any(v => v.Value));
                     if (currentState > 0)
                     {
                         return true;
@@ -435,7 +435,7 @@ namespace ControllerLib.Business.Component
                         //当前执行工单总批次
                         ItemScaleFormula.Batch = workOrderModel.TargetBatch;
                         //获取磅秤
-                        ScaleEx ItemScale = HostScales.Where(sp => sp.ScaleProperty.ScaleType == ItemScaleFormula.ScaleType).FirstOrDefault();
+                        ScaleEx ItemScale = HostScales.Where(sp => sp != null && sp.ScaleProperty.ScaleType == ItemScaleFormula.ScaleType).FirstOrDefault();
                         //称量开始
                         ItemScale?.MeasurementStart(1);
                     }

@@ -197,8 +197,8 @@ namespace ControllerLib.Business.Component
                                     effectFormulaDetailModel.WorkOrderNo = first.WorkOrderNo;
                                     // The merged entry is placed after the highest sequence among
                                     // the section's regular rows. Example: a highest sequence of 5
-                                    // gives 6.
-                                    effectFormulaDetailModel.Sequence = sectionFormulaModel.FormulaDetailModels.Max(s => s.Sequence) + 1;
+                                    // gives 6, and a section with no regular rows gives 1.
+                                    effectFormulaDetailModel.Sequence = sectionFormulaModel.FormulaDetailModels.Select(s => s.Sequence).DefaultIfEmpty(0).Max() + 1;
                                     effectFormulaDetailModel.BucketNo = first.BucketNo;
                                     effectFormulaDetailModel.BucketGroupNo = first.BucketGroupNo;
                                     sectionFormulaModel.FormulaDetailModels.Add(effectFormulaDetailModel);

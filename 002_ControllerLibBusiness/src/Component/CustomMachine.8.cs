@@ -586,7 +586,7 @@ namespace ControllerLib.Business.Component
 
                     string Port = RemoteDBIPArr.Length < 2 || String.IsNullOrEmpty(RemoteDBIPArr[1]) ? "80" : RemoteDBIPArr[1];
                     // The probe waits 500 ms. A port that does not parse as an integer throws, and
-                    // the empty catch below ignores it silently.
+                    // the catch below logs it.
                     bool DatabaseConnectionOK = !CommonFunction.TestConnection(IP, Int32.Parse(Port), 500);
 
                     // Alarm items are written only when the probed result differs from the stored
@@ -600,8 +600,9 @@ namespace ControllerLib.Business.Component
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.GetIns().WriteErrorLog(ex, Log.LogType.Error);
             }
         }
 
@@ -656,12 +657,12 @@ namespace ControllerLib.Business.Component
                                 int signalMark = 1;
                                 if (System.Convert.ToInt32(rowValue["ChannelType"].ToString()) == 1)
                                 {
-                                    if (HostScales.Count() > 0 && !HostScales[0].ScaleProperty.PORL)
+                                    if (HostScales.Count() > 0 && HostScales[0] != null && !HostScales[0].ScaleProperty.PORL)
                                         signalMark = 3;
                                 }
                                 else if (System.Convert.ToInt32(rowValue["ChannelType"].ToString()) == 2)
                                 {
-                                    if (HostScales.Count() > 1 && !HostScales[1].ScaleProperty.PORL)
+                                    if (HostScales.Count() > 1 && HostScales[1] != null && !HostScales[1].ScaleProperty.PORL)
                                         signalMark = 3;
                                 }
 

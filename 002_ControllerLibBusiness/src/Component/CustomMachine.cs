@@ -521,7 +521,7 @@ namespace ControllerLib.Business.Component
             {
                 // Looks up the scale by type, not by reference, so a scale type that is not in
                 // HostScales ends in the log branch below rather than an exception.
-                ScaleEx HostScale = HostScales.Where(sp => sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType)
+                ScaleEx HostScale = HostScales.Where(sp => sp != null && sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType)
                     .FirstOrDefault();
                 // Only the first work order in InProduction state is used; if several are marked
                 // InProduction, the rest are ignored here.

@@ -476,6 +476,9 @@ namespace ControllerLib.Business.Component
                 }
                 else
                 {
+                    // The order that ends is the one named, whether or not it is the order in
+                    // production.
+                    WorkOrderModel = listWorkOrders.Where(wps => wps.WorkOrderNo == WorkOrderNo).FirstOrDefault();
                     // When the order has scales other than the rubber scale, it ends only at its target batch
                     // with no section still waiting for discharge.
                     if (WorkOrderModel != null && WorkOrderModel.ScaleFormulaModels != null && WorkOrderModel.ScaleFormulaModels.Count(st => st.ScaleType != ScaleTypeEnum.RubberScale) > 0)

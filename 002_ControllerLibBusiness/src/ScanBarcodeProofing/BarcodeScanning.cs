@@ -494,8 +494,8 @@ namespace ControllerLib.Business.ScanBarcodeProofing
         }
 
         /// <summary>
-        /// Any database exception yields an empty list and leaves ErrorNo as it was, which the
-        /// caller then treats as a rejection.
+        /// Any database exception yields an empty list and ErrorNo 91, which the caller then
+        /// treats as a rejection.
         /// </summary>
         private System.Collections.Generic.List<BarcodeScanningModel> IsValidBarcode(string data, ref int ErrorNo)
         {
@@ -510,6 +510,7 @@ namespace ControllerLib.Business.ScanBarcodeProofing
             catch (System.Exception ex)
             {
                 model = new System.Collections.Generic.List<BarcodeScanningModel>();
+                ErrorNo = 91;
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.ERROR);
             }
             return model;
@@ -543,14 +544,14 @@ namespace ControllerLib.Business.ScanBarcodeProofing
 
 
                                 Log.GetIns().WriteErrorLog(ex, Log.LogType.TRACE);
+                                throw;
                             }
                         });
                     bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(
                         (object send, RunWorkerCompletedEventArgs args) =>
                         {
-                            // The completion handler fires even when the database write failed,
-                            // because that exception is caught inside DoWork.
-                            if (AddBarcodeComplete != null)
+                            // The completion is reported only when the database write succeeded.
+                            if (AddBarcodeComplete != null && args.Error == null)
                             {
                                 AddBarcodeComplete("", BucketNo, null);
                                 arrLog = new ArrayList();
