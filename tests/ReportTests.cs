@@ -32,13 +32,26 @@ namespace Tests
             weigh("R1b", 2, "2026-01-10 11:30", true, 1);
             weigh("R2", 1, "2026-01-11 23:30", true, 0);   // 结束日当天
 
-            DataTable report = new D_Rpt_WeighingRecord(Support.Config["connstring"], Support.Config["DBIP"])
-                .GetProductionStatistics(new DateTime(2026, 1, 10), new DateTime(2026, 1, 11, 6, 0, 0));
-            DataRow r1 = report.AsEnumerable().Single(r => (string)r["FormulaCode"] == "R1");
-            DataRow r2 = report.AsEnumerable().Single(r => (string)r["FormulaCode"] == "R2");
-            Assert.Equal(new object[] { "配方R1", 5, 2, 40f, "2026-01-10", "2026-01-11" }, new[] { r1["FormulaName"], r1["TotalBatch"], r1["NGBatch"], r1["NGRate"], r1["FromTime"], r1["ToTime"] });
-            Assert.Equal(new object[] { 1, 0, 0f }, new[] { r2["TotalBatch"], r2["NGBatch"], r2["NGRate"] });
-            Assert.Equal(2, report.Rows.Count);
+            // 日期在前的区域设置下统计范围相同
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                foreach (string name in new[] { "en-US", "en-GB" })
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(name);
+                    DataTable report = new D_Rpt_WeighingRecord(Support.Config["connstring"], Support.Config["DBIP"])
+                        .GetProductionStatistics(new DateTime(2026, 1, 10), new DateTime(2026, 1, 11, 6, 0, 0));
+                    DataRow r1 = report.AsEnumerable().Single(r => (string)r["FormulaCode"] == "R1");
+                    DataRow r2 = report.AsEnumerable().Single(r => (string)r["FormulaCode"] == "R2");
+                    Assert.Equal(new object[] { "配方R1", 5, 2, 40f, "2026-01-10", "2026-01-11" }, new[] { r1["FormulaName"], r1["TotalBatch"], r1["NGBatch"], r1["NGRate"], r1["FromTime"], r1["ToTime"] });
+                    Assert.Equal(new object[] { 1, 0, 0f }, new[] { r2["TotalBatch"], r2["NGBatch"], r2["NGRate"] });
+                    Assert.Equal(2, report.Rows.Count);
+                }
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

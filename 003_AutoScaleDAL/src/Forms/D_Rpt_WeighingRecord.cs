@@ -5,6 +5,7 @@ namespace AutoScale.DAL.Forms
     using System;
     using System.Text;
     using System.Data;
+    using System.Data.SqlClient;
     /// <summary>
     /// Data access for the per-recipe batch report: total batches, faulty batches and faulty
     /// percentage over a date range.
@@ -24,10 +25,12 @@ namespace AutoScale.DAL.Forms
 
             try
             {
-                string s_from = From.ToString();
+                // The range goes to the database as datetime parameters, so no culture's date text
+                // is involved.
+                SqlParameter s_from = new SqlParameter("@from", From);
                 // End bound is the last second of the To day, so the whole To day is included
                 // whatever time To carries.
-                string s_to = To.AddDays(1).Date.AddSeconds(-1).ToString();
+                SqlParameter s_to = new SqlParameter("@to", To.AddDays(1).Date.AddSeconds(-1));
 
                 StringBuilder SQL = new StringBuilder();
                 // 根据工单称量情况统计配方的生产批次情况
@@ -41,11 +44,11 @@ namespace AutoScale.DAL.Forms
                 SQL.AppendLine("from (select t3.FormulaCode ,t3.FormulaName,COUNT(Batch) as Batch,isnull (t6.NGBatch,0) as NGBatch ");
                 // Distinct WorkOrderNo and Batch pairs, so a batch weighed several times counts
                 // once; only rows with IsValid=1 count.
-                SQL.AppendFormat("from (select distinct WorkOrderNo,Batch from [dbo].[t_MFG_WeighingRecord] where [WeighTime] >='{0}' and [WeighTime]<='{1}' and IsValid=1) t1 ", s_from, s_to);
+                SQL.AppendLine("from (select distinct WorkOrderNo,Batch from [dbo].[t_MFG_WeighingRecord] where [WeighTime] >=@from and [WeighTime]<=@to and IsValid=1) t1 ");
                 SQL.AppendLine("left join (select WorkOrderNo,count(Batch) as NGBatch from ");
                 // A batch counts as faulty if any of its valid weighings in range has a nonzero
                 // IsError.
-                SQL.AppendFormat("(select distinct WorkOrderNo,Batch from [dbo].[t_MFG_WeighingRecord] where [WeighTime] >='{0}' and [WeighTime]<='{1}' and IsError!=0 and IsValid=1  ) A ", s_from, s_to);
+                SQL.AppendLine("(select distinct WorkOrderNo,Batch from [dbo].[t_MFG_WeighingRecord] where [WeighTime] >=@from and [WeighTime]<=@to and IsError!=0 and IsValid=1  ) A ");
                 SQL.AppendLine("group by WorkOrderNo)  t6 on  t6.WorkOrderNo =  t1.WorkOrderNo ");
                 SQL.AppendLine("left join  t_MFG_WorkOrder t2 on t2.WorkOrderNo = t1.WorkOrderNo ");
                 SQL.AppendLine("left join t_MFG_Formula t3 on t3.GUID = t2.FormulaGUID ");
@@ -54,7 +57,7 @@ namespace AutoScale.DAL.Forms
                 SQL.AppendLine("group by t3.FormulaCode,t3.FormulaName ,t1.WorkOrderNo,t6.NGBatch ");
                 SQL.AppendLine(") tt group by  FormulaCode,FormulaName)tn ");
 
-                DataTable dt = db.ExecuteDataTable(SQL.ToString());
+                DataTable dt = db.ExecuteDataTable(SQL.ToString(), s_from, s_to);
                 return dt;
             }
             catch { throw; }
