@@ -28,9 +28,8 @@ namespace CommonControl.UserClass
             // Any cast or index failure returns null, so no image is shown.
             try
             {
-                // The && makes this guard return only when values is null, and then Count throws
-                // into the catch; short arrays fail at the indexing below.
-                if (values == null && values.Count() < 6 && parameter != null) return null;
+                // No values, fewer than six values or no parameter: no image.
+                if (values == null || values.Count() < 6 || parameter == null) return null;
                 // Index 0 is the alignment; 1 to 5 are bitmaps in the order center, right, left,
                 // stretch, other, unlike the vertical converter.
                 HorizontalAlignment ccMyHorizontalAlignment = (HorizontalAlignment)values[0];

@@ -28,10 +28,8 @@ namespace CommonControl.UserClass
             // Any cast or index failure returns null, so no image is shown.
             try
             {
-                // The && makes this guard return only when values is null, and then Count throws
-                // into the catch; short arrays are not stopped here and fail at the indexing
-                // below.
-                if (values == null && values.Count() < 6 && parameter != null) return null;
+                // No values, fewer than six values or no parameter: no image.
+                if (values == null || values.Count() < 6 || parameter == null) return null;
                 // Index 0 is the alignment; 1 to 5 are bitmaps in the order top, center, bottom,
                 // stretch, other.
                 VerticalAlignment ccMyVerticalAlignment = (VerticalAlignment)values[0];
@@ -44,7 +42,7 @@ namespace CommonControl.UserClass
                 {
                     case VerticalAlignment.Top:
                         // The parameter is matched case-sensitively as "Center", "Top" or
-                        // "Bottom", and a null parameter throws into the catch.
+                        // "Bottom".
                         switch (parameter.ToString())
                         {
                             case ("Center"):
@@ -80,7 +78,7 @@ namespace CommonControl.UserClass
                         }
                     case VerticalAlignment.Stretch:
                         // Stretch alignment always gives the fallback image, whatever the
-                        // parameter.
+                        // parameter given.
                         return imgOther;
                     default:
                         return imgOther;
