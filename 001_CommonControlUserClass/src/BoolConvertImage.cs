@@ -117,8 +117,7 @@ namespace CommonControl.UserClass
                         // Title ignores the flag; the cast throws if the TitleCHS resource exists
                         // but is not a BitmapImage, giving null through the catch.
                         case ImageTypeEnum.Title:
-                            BitmapImage imgTitle = (BitmapImage)System.Windows.Application.Current.TryFindResource("TitleCHS");
-                            return imgTitle;
+                            return (BitmapImage)System.Windows.Application.Current.TryFindResource("TitleCHS");
                         default:
                             return null;
                     }
@@ -128,7 +127,7 @@ namespace CommonControl.UserClass
                     return null;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }

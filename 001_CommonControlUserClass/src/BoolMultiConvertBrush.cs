@@ -277,7 +277,7 @@ namespace CommonControl.UserClass
                     return null;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }

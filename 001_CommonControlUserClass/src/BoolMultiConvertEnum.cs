@@ -95,7 +95,7 @@ namespace CommonControl.UserClass
                     return SRunEnum.Error;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return SRunEnum.Error;
             }

@@ -155,7 +155,7 @@ namespace CommonControl.UserClass
                     return "";
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }

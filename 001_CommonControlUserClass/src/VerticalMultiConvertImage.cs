@@ -84,7 +84,7 @@ namespace CommonControl.UserClass
                         return imgOther;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }
