@@ -221,19 +221,19 @@ namespace CommonControl.UserClass
                                     Brush brReady = (Brush)values[8];
                                     Brush brRunning = (Brush)values[9];
                                     Brush brPause = (Brush)values[10];
-                                    Brush brStop = (Brush)values[11];
-                                    Brush brCreated = (Brush)values[12];
+                                    Brush brError = (Brush)values[11];
+                                    Brush brManual = (Brush)values[12];
                                     // Alarm or emergency stop wins over all other flags, as in the
                                     // other run-state cases.
                                     if (ccAlarm || ccESTSTOP)
                                     {
                                         //报警、急停 ->红色
-                                        return brStop;
+                                        return brError;
                                     }
                                     else if (ccManual)
                                     {
                                         //手动
-                                        return brCreated;
+                                        return brManual;
                                     }
                                     else if (ccPause)
                                     {

@@ -23,7 +23,7 @@ namespace CommonControl.UserClass
         /// <summary>
         /// 运行状态改变事件
         /// </summary>
-        public event OnClickEventArgs ccRunStateChange;
+        public event RunStateChangeEventArgs ccRunStateChange;
 
         /// <summary>
         /// 转换
@@ -118,6 +118,6 @@ namespace CommonControl.UserClass
         /// <summary>
         /// 运行状态改变委托
         /// </summary>
-        public delegate void OnClickEventArgs(SRunEnum sRun);
+        public delegate void RunStateChangeEventArgs(SRunEnum sRun);
     }
 }

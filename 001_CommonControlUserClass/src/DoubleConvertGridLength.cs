@@ -29,20 +29,20 @@ namespace CommonControl.UserClass
                     if (value == null) return new GridLength(0, GridUnitType.Star);
                     // The unboxing cast needs an actual double; an int or string source throws and
                     // collapses the size.
-                    double ccRunForm = (double)value;
+                    double ccLength = (double)value;
                     switch (parameter.ToString())
                     {
                         case "ccTankRowLineWidth":
                         case "ccWoBatch":
                             // The value is used as a fixed pixel width, for example 120.0 gives
                             // 120 pixels.
-                            return new GridLength(ccRunForm, GridUnitType.Pixel);
+                            return new GridLength(ccLength, GridUnitType.Pixel);
                         case "ccTankContent":
                             // The value is a star weight; for example 2.0 here beside a 1.0 column
                             // takes two thirds of the space.
-                            return new GridLength(ccRunForm, GridUnitType.Star);
+                            return new GridLength(ccLength, GridUnitType.Star);
                         case "ccWoBatchContent":
-                            return new GridLength(ccRunForm, GridUnitType.Star);
+                            return new GridLength(ccLength, GridUnitType.Star);
                         default:
                             // Unknown parameters collapse to zero star.
                             return new GridLength(0, GridUnitType.Star);//0
