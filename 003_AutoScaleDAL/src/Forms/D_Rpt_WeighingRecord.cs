@@ -57,8 +57,7 @@ namespace AutoScale.DAL.Forms
                 SQL.AppendLine("group by t3.FormulaCode,t3.FormulaName ,t1.WorkOrderNo,t6.NGBatch ");
                 SQL.AppendLine(") tt group by  FormulaCode,FormulaName)tn ");
 
-                DataTable dt = db.ExecuteDataTable(SQL.ToString(), s_from, s_to);
-                return dt;
+                return db.ExecuteDataTable(SQL.ToString(), s_from, s_to);
             }
             catch { throw; }
         }
