@@ -1,8 +1,4 @@
 using System;
-using System.Data.Objects;
-using System.Transactions;
-using System.Data.Objects.SqlClient;
-using AutoScale.DAL.MESService;
 using System.ServiceModel;
 using System.Xml.Serialization;
 
