@@ -42,7 +42,7 @@ case "$1" in
         dotnet build Controller.sln
         rm -rf .run/test
         standins .run/test
-        # MES 替身（端口见 003_AutoScaleDAL/example/App.config）
+        # MES 替身（端口见 AutoScale.DAL/example/App.config）
         dotnet stubs/Mes/bin/Debug/net10.0/Mes.dll 18733 > .run/test/mes.log 2>&1 &
         pids="$pids $!"
         for i in $(seq 50); do grep -q listening .run/test/mes.log && break; sleep 0.2; done
