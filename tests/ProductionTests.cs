@@ -37,8 +37,8 @@ namespace Tests
             Plc.Set(2, "DischargeRun", false);
             Plc.Set(2, "CheckDone", true);
             Assert.True(Support.Wait(() => Controller.Section(m, 1).ScaleDischarges.Single(d => d.ScaleType == ScaleTypeEnum.DeputyScale).KeepReady));
+            Assert.True(Support.Wait(() => m.HostScales[1].MeasuringSection.WorkOrderNo == ""));
             Assert.Equal(1, m.HostScales[1].StaySection.Section);
-            Assert.Equal("", m.HostScales[1].MeasuringSection.WorkOrderNo);
         }
     
         /// <summary>
