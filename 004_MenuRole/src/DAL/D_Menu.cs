@@ -1071,14 +1071,14 @@ namespace MenuRole.DAL
         /// <summary>
         /// 获取具体的权限菜单
         /// </summary>
-        /// <param name="UserName"></param>
+        /// <param name="userGroupNo"></param>
         /// <returns></returns>
-        public DataTable GetAuthMenu(string UserName)
+        public DataTable GetAuthMenu(string userGroupNo)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append($@"
                     select id, UserGroupNo,MenuNo, AuthNo, ParentAuthNo, AuthType, IsDisplay, IsEnable from t_SYS_UserGroupPermission
-                    where UserGroupNo = '{SqlText(UserName)}' ");
+                    where UserGroupNo = '{SqlText(userGroupNo)}' ");
             return _db.ExecuteDataTable(sb.ToString());
         }
 
