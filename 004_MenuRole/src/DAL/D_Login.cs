@@ -933,16 +933,16 @@ namespace MenuRole.DAL
         /// </summary>
         public bool ResetAllRoleHaveMenuAuth(DataTable dtMenuAuth)
         {
-            bool flag = false;
+            bool committed = false;
 
             StringBuilder sb = new StringBuilder();
             ArrayList arr = new ArrayList();
 
             sb.AppendLine(" select UserGroupNo from t_SYS_UserGroup where IsValid=1 and UserGroupNo != 'sa' ");
-            DataTable drGroup = _db.ExecuteDataTable(sb.ToString());
-            if (drGroup == null || drGroup.Rows.Count < 1)
+            DataTable dtGroup = _db.ExecuteDataTable(sb.ToString());
+            if (dtGroup == null || dtGroup.Rows.Count < 1)
             {
-                return flag;
+                return committed;
             }
             sb.Clear();
             if (dtMenuAuth != null)
@@ -951,7 +951,7 @@ namespace MenuRole.DAL
                 if (drMenuAuth != null && drMenuAuth.Length > 0)
                 {
                     //  每个组
-                    foreach (DataRow dr in drGroup.Rows)
+                    foreach (DataRow dr in dtGroup.Rows)
                     {
                         sb.Append(string.Format(@"delete from [t_SYS_UserGroupPermission] where UserGroupNo='{0}'", EscapeSql(dr["UserGroupNo"].ToString())));
                         arr.Add(sb.ToString());
@@ -972,11 +972,11 @@ namespace MenuRole.DAL
                         }
                     }
                     arr.Add(sb.ToString());
-                    flag = _db.ExecuteSqlTran_1(arr);
+                    committed = _db.ExecuteSqlTran_1(arr);
                 }
             }
 
-            return flag;
+            return committed;
         }
         /// <summary>
         /// 按照等级重置角色权限
