@@ -349,7 +349,7 @@ namespace MenuRole.Menu
             return menuRoles;
         }
 
-        private void GetRoleXElement(XElement root, IList<MenuAuthModel> menuParams, string xmlType)
+        private void GetRoleXElement(XElement root, IList<MenuAuthModel> menuAuths, string xmlType)
         {
             try
             {
@@ -376,7 +376,7 @@ namespace MenuRole.Menu
                     {
                         GetRoleXElement(el, mam.menuAuthModels, xmlType);
                     }
-                    menuParams.Add(mam);
+                    menuAuths.Add(mam);
                 }
             }
             catch (Exception ex)
