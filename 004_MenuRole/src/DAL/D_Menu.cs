@@ -1007,12 +1007,12 @@ namespace MenuRole.DAL
                 {
                     // Type is written as a quoted literal and converted by the server into the
                     // tinyint AuthType column. A value outside 0 to 255 makes the whole batch
-                    // fail. A null IsEnable or RoleNo becomes an empty string through
-                    // Convert.ToString and is stored as ''.
+                    // fail. A null IsEnable or RoleNo is formatted as an empty string
+                    // and is stored as ''.
                     sqlGenUserGroupAuth += string.Format(@"
                 insert into [t_SYS_UserGroupPermission] ([UserGroupNo],[AuthNo],[ParentAuthNo],[AuthType],[IsDisplay],[IsEnable],[RoleNo],[CreateTime]) 
                 values ( '{0}','{1}','{2}','{3}','{4}','{5}','{6}',getdate() )"
-                    , SqlText(userGroupNo), SqlText(auth.MenuNo), SqlText(parentAuthNo), auth.Type, SqlText(auth.IsDisplay), SqlText(Convert.ToString(auth.IsEnable)), SqlText(Convert.ToString(auth.RoleNo)));
+                    , SqlText(userGroupNo), SqlText(auth.MenuNo), SqlText(parentAuthNo), auth.Type, SqlText(auth.IsDisplay), SqlText(auth.IsEnable), SqlText(auth.RoleNo));
                 }
 
                 if ((auth.menuAuthModels != null) && (auth.menuAuthModels.Count > 0))
