@@ -27,7 +27,7 @@ namespace ControllerLib.Business.Scales
             this.readGroups = readGroups;
             this.onValue = onValue;
             this.onSignal = onSignal;
-            session = server == null || server.CommType == 0 ? (IOpcuaSession)new ZJSession(config, server) : new OpcuaSession(config, server, "");
+            session = server == null || server.CommType == OPCServerCommTypeEnum.ZJ ? (IOpcuaSession)new ZJSession(config, server) : new OpcuaSession(config, server, "");
             session.ConnectComplete += Session_ConnectComplete;
             session.Create();
         }
@@ -41,7 +41,7 @@ namespace ControllerLib.Business.Scales
                 foreach (Group group in server.Groups.Where(g => g.Name == "Signal" || readGroups.Contains(g.Name)))
                 {
                     ItemValuesEventHandler callback = (values, handle) => Receive(group.Name, values);
-                    if (server.CommType == 0)
+                    if (server.CommType == OPCServerCommTypeEnum.ZJ)
                         new ZJSubscription(session, group.Items, group.Name, callback);
                     else
                         new OpcuaSubscription(session, group.Items, group.Name, callback);
