@@ -332,9 +332,7 @@ namespace ControllerLib.Business.ScanBarcodeProofing
                     {
                         if (info.PropertyType.Name == "TankNotify")
                         {
-                            var obj = info.GetValue(TanksRealTime, null);
-
-                            var model = (ControllerLib.Business.Component.TankNotify)obj;
+                            var model = (ControllerLib.Business.Component.TankNotify)info.GetValue(TanksRealTime, null);
                             if (model.BucketLock)
                             {
                                 iCount++;
