@@ -192,7 +192,7 @@ namespace ControllerLib.Business.ScanBarcodeProofing
 
                 BarcodeScanningModelList = IsValidBarcode(data, ref ErrorNo);//进行基本的条码判断，数据
 
-                bool bBarcodeType = false;
+                bool bBarcodeValid = false;
                 // BucketNo 0 means no lid is open: the first database match supplies the bucket
                 // number as ErrorNo, so values under 90 count as valid.
                 if (BucketNo == 0)
@@ -205,8 +205,8 @@ namespace ControllerLib.Business.ScanBarcodeProofing
 
                     // If the list is empty, ErrorNo stays as set by the DAL, which is expected to
                     // be 91 to 94.
-                    bBarcodeType = ErrorNo < 90; //判断条码的有效性，<90为有效，否则错误
-                    if (!bBarcodeType)
+                    bBarcodeValid = ErrorNo < 90; //判断条码的有效性，<90为有效，否则错误
+                    if (!bBarcodeValid)
                     {
                         //报警
                         switch (ErrorNo)
@@ -263,9 +263,9 @@ namespace ControllerLib.Business.ScanBarcodeProofing
                         // Adding 100 separates a success from error codes, for example bucket 3
                         // becomes 103, later shown as alarm 100 and reported as 3.
                         ErrorNo = 100 + BucketNo;
-                        // bBarcodeType stays false on this success path too, so event subscribers
+                        // bBarcodeValid stays false on this success path too, so event subscribers
                         // must use the number rather than this flag to tell success.
-                        bBarcodeType = false;
+                        bBarcodeValid = false;
                         AddBarcodeToBucket(data, m.BucketNo2);
                     }
                     else
@@ -290,7 +290,7 @@ namespace ControllerLib.Business.ScanBarcodeProofing
                 if (ScanBarcodeComplete != null)
                 {
                     ErrorNo = ErrorNo < 100 ? ErrorNo : ErrorNo - 100;
-                    ScanBarcodeComplete(ErrorNo, bBarcodeType);
+                    ScanBarcodeComplete(ErrorNo, bBarcodeValid);
                 }
                 isScanComplete = true;
             }
