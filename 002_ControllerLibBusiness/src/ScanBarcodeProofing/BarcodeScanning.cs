@@ -529,7 +529,7 @@ namespace ControllerLib.Business.ScanBarcodeProofing
                                 model.Barcode = data;
                                 // A null user name is stored as an empty string.
                                 model.op1 = ControllerLib.Business.Component.MachineAttribute.UserName != null ? ControllerLib.Business.Component.MachineAttribute.UserName : "";
-                                model.BucketNo = BucketNo.ToString();
+                                model.BucketNo = BucketNo;
                                 bm.AddBarcodeToBucket(model, ControllerLib.Business.Component.MachineAttribute.MachineID);
 
                                 arrLog = new ArrayList();
