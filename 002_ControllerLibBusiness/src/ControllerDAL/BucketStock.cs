@@ -27,10 +27,10 @@ namespace ControllerDAL
         /// <summary>
         /// 本机台料桶库存（通道类型、PLC 桶号）
         /// </summary>
-        public DataTable GetTanksAndQty(int machineId, int n)
+        public DataTable GetTanksAndQty(int machineId, int channelTypeCount)
         {
             return db.ExecuteDataTable(@"select ChannelType, PlcBucketNo, isnull(Qty, 0) Qty from t_MFG_Bucket
-                where MachineID = @machineId and ChannelType <= @n order by ChannelType, PlcBucketNo", new SqlParameter("@machineId", machineId), new SqlParameter("@n", n));
+                where MachineID = @machineId and ChannelType <= @n order by ChannelType, PlcBucketNo", new SqlParameter("@machineId", machineId), new SqlParameter("@n", channelTypeCount));
         }
     }
 }
