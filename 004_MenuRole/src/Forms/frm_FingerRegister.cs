@@ -192,10 +192,10 @@ namespace MenuRole.Forms
                             // can key the new cache entry; if the insert fails, the cache add is
                             // skipped.
                             bool blnOk = b_Login.AddUserFinger(ufm,ref id);
-                            bool blnDbOk = blnOk && AddRegTemplateStrToFPCacheDB(fpcHandle, id, sTemplate);
+                            bool blnCacheOk = blnOk && AddRegTemplateStrToFPCacheDB(fpcHandle, id, sTemplate);
                             // Success is reported, and the calling screen notified, only when both
                             // the database row and the cache entry were added.
-                            if (blnOk && blnDbOk)
+                            if (blnOk && blnCacheOk)
                             {
                                 txtNotes.Text = "";
                                 if (EAddUserFinger != null)
@@ -432,11 +432,11 @@ namespace MenuRole.Forms
             {
                 // The values passed by ref are starting values for the engine call; the result
                 // used is the return value, not these variables.
-                int iFPID = 1;
+                int iProcessedNumber = 1;
                 int iScore = 8;
 
                 return axZKFPEngX1.IdentificationInFPCacheDB(fpcHandle, axZKFPEngX1.DecodeTemplate1(sTemplate),
-                    ref iScore, ref iFPID);
+                    ref iScore, ref iProcessedNumber);
             }
             catch (Exception ex)
             {
