@@ -136,7 +136,6 @@ namespace MenuRole.Forms
                 // The threshold is reapplied on every feature event, so a change to
                 // Mtd.LowestQuality takes effect on the next press.
                 axZKFPEngX1.LowestQuality = Mtd.LowestQuality;
-                int nLastQuality = axZKFPEngX1.LastQuality;
                 // A zero quality value is the accepted-press case; any other value only shows the
                 // poor-quality message and does not advance the count.
                 if (e.aQuality == 0)
