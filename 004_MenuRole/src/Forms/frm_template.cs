@@ -95,12 +95,12 @@ namespace MenuRole.Forms
 
                     foreach (XmlNode xFormNode in xnode.ChildNodes)
                     {
-                        foreach (XmlNode xControllerNode in xFormNode.ChildNodes)
+                        foreach (XmlNode xControlNode in xFormNode.ChildNodes)
                         {
                             model = new WordLangMappingModel();
                             model.FormName = xFormNode.Attributes["Name"].Value;
-                            model.ControlName = xControllerNode.Attributes["ControlName"].Value;
-                            model.WordCode = xControllerNode.Attributes["WordCode"].Value;
+                            model.ControlName = xControlNode.Attributes["ControlName"].Value;
+                            model.WordCode = xControlNode.Attributes["WordCode"].Value;
 
                             listWordLangMapping.Add(model);
                         }
@@ -118,7 +118,7 @@ namespace MenuRole.Forms
             try
             {
                 ChgLang(this);
-                ChgLang2();
+                ChgStripLang();
             }
             catch (Exception ex)
             {
@@ -197,7 +197,7 @@ namespace MenuRole.Forms
             }
         }
 
-        private void ChgLang2()
+        private void ChgStripLang()
         {
             // Context menus and status strips are components, not members of Controls, so they are
             // found through the form's private fields. Only fields declared on the concrete form
