@@ -140,7 +140,7 @@ namespace MenuRole.Forms
             {
                 if (childCtl.GetType() == typeof(Label))
                 {
-                    name = ((Label)childCtl).Name; ;
+                    name = childCtl.Name;
                     text = GetWordTextByFormControlName(this.Name, name);
 
                     if (!string.IsNullOrEmpty(text))
@@ -148,18 +148,18 @@ namespace MenuRole.Forms
                         // The mapping text holds the line break as the literal characters
                         // backslash r backslash n; this turns them into a real CRLF.
                         text = text.Replace("\\r\\n", "\r\n");
-                        ((Label)childCtl).Text = text;
+                        childCtl.Text = text;
                     }
                 }
                 else if (childCtl.GetType() == typeof(Button))
                 {
-                    name = ((Button)childCtl).Name;
+                    name = childCtl.Name;
                     text = GetWordTextByFormControlName(this.Name, name);
 
                     if (!string.IsNullOrEmpty(text))
                     {
                         text = text.Replace("\\r\\n", "\r\n");
-                        ((Button)childCtl).Text = text;
+                        childCtl.Text = text;
                     }
                 }
                 else if (childCtl.GetType() == typeof(DataGridView))
@@ -180,13 +180,13 @@ namespace MenuRole.Forms
                 }
                 else if (childCtl.GetType() == typeof(CheckBox))
                 {
-                    name = ((CheckBox)childCtl).Name;
+                    name = childCtl.Name;
                     text = GetWordTextByFormControlName(this.Name, name);
 
                     if (!string.IsNullOrEmpty(text))
                     {
                         text = text.Replace("\\r\\n", "\r\n");
-                        ((CheckBox)childCtl).Text = text;
+                        childCtl.Text = text;
                     }
                 }
 
