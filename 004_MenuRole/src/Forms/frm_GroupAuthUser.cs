@@ -505,7 +505,6 @@ namespace MenuRole.Forms
                     {
                         this.atMenu.SelectedNode = node;
                         node.ContextMenuStrip = msRole;
-                        this.atMenu.SelectedNode.Text.ToString();
                         if (this.atMenu.SelectedNode.ForeColor == Color.Gray)
                         {
                             this.saveEnable.Text = "启用";
@@ -887,7 +886,6 @@ namespace MenuRole.Forms
                 {
                     node.ContextMenuStrip = msFormRole;
                     tvAuth.SelectedNode = node;
-                    tvAuth.SelectedNode.Text.ToString();
                     if (this.tvAuth.SelectedNode.ForeColor == Color.Gray)
                     {
                         this.saveFEnable.Text = "启用";
@@ -918,7 +916,7 @@ namespace MenuRole.Forms
                 authModel.IsDisplay = node.Checked ? "1" : "0";
                 // Flips the current state the same way as saveEnable_Click: gray, meaning stopped,
                 // becomes "1" and anything else becomes "0".
-                authModel.IsEnable = node.ForeColor == Color.Gray ? "1" : "0"; ;
+                authModel.IsEnable = node.ForeColor == Color.Gray ? "1" : "0";
                 authModel.RoleNo = node.RoleNo;
                 List<UserGroupAuthorityModel> authModelList = new List<UserGroupAuthorityModel>();
                 authModelList.Add(authModel);
