@@ -95,12 +95,12 @@ namespace MenuRole.Forms
 
                     foreach (XmlNode xFormNode in xnode.ChildNodes)
                     {
-                        foreach (XmlNode xControllerNode in xFormNode.ChildNodes)
+                        foreach (XmlNode xControlNode in xFormNode.ChildNodes)
                         {
                             model = new WordLangMappingModel();
                             model.FormName = xFormNode.Attributes["Name"].Value;
-                            model.ControlName = xControllerNode.Attributes["ControlName"].Value;
-                            model.WordCode = xControllerNode.Attributes["WordCode"].Value;
+                            model.ControlName = xControlNode.Attributes["ControlName"].Value;
+                            model.WordCode = xControlNode.Attributes["WordCode"].Value;
 
                             listWordLangMapping.Add(model);
                         }
@@ -118,7 +118,7 @@ namespace MenuRole.Forms
             try
             {
                 ChgLang(this);
-                ChgLang2();
+                ChgStripLang();
             }
             catch (Exception ex)
             {
@@ -140,7 +140,7 @@ namespace MenuRole.Forms
             {
                 if (childCtl.GetType() == typeof(Label))
                 {
-                    name = ((Label)childCtl).Name; ;
+                    name = childCtl.Name;
                     text = GetWordTextByFormControlName(this.Name, name);
 
                     if (!string.IsNullOrEmpty(text))
@@ -148,18 +148,18 @@ namespace MenuRole.Forms
                         // The mapping text holds the line break as the literal characters
                         // backslash r backslash n; this turns them into a real CRLF.
                         text = text.Replace("\\r\\n", "\r\n");
-                        ((Label)childCtl).Text = text;
+                        childCtl.Text = text;
                     }
                 }
                 else if (childCtl.GetType() == typeof(Button))
                 {
-                    name = ((Button)childCtl).Name;
+                    name = childCtl.Name;
                     text = GetWordTextByFormControlName(this.Name, name);
 
                     if (!string.IsNullOrEmpty(text))
                     {
                         text = text.Replace("\\r\\n", "\r\n");
-                        ((Button)childCtl).Text = text;
+                        childCtl.Text = text;
                     }
                 }
                 else if (childCtl.GetType() == typeof(DataGridView))
@@ -180,13 +180,13 @@ namespace MenuRole.Forms
                 }
                 else if (childCtl.GetType() == typeof(CheckBox))
                 {
-                    name = ((CheckBox)childCtl).Name;
+                    name = childCtl.Name;
                     text = GetWordTextByFormControlName(this.Name, name);
 
                     if (!string.IsNullOrEmpty(text))
                     {
                         text = text.Replace("\\r\\n", "\r\n");
-                        ((CheckBox)childCtl).Text = text;
+                        childCtl.Text = text;
                     }
                 }
 
@@ -197,7 +197,7 @@ namespace MenuRole.Forms
             }
         }
 
-        private void ChgLang2()
+        private void ChgStripLang()
         {
             // Context menus and status strips are components, not members of Controls, so they are
             // found through the form's private fields. Only fields declared on the concrete form
