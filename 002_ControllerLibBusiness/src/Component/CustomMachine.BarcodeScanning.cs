@@ -36,9 +36,9 @@ namespace ControllerLib.Business.Component
                 // Set before any other step so the flag is raised on success, on failure and in
                 // the catch block alike.
                 isBarcodeCodeScanning = true;
-                // A handle that does not parse leaves Funtion at 0. That falls into the final else
+                // A handle that does not parse leaves writeHandle at 0. That falls into the final else
                 // branches, so a failed write is retried with bucket number -10.
-                int.TryParse(requestHandle.ToString(), out int Funtion);
+                int.TryParse(requestHandle.ToString(), out int writeHandle);
                 // The write counts as successful only if every item reports ResultID true. A null
                 // array is treated as a failure.
                 if (ItemValues != null && ItemValues.Where(v => !v.ResultID).Count() == 0)
@@ -46,19 +46,19 @@ namespace ControllerLib.Business.Component
                     arrLog = new ArrayList();
                     arrLog.Add("写入扫描旗标成功");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.FATAL, bsLogName);
-                    if (Funtion == 1)
+                    if (writeHandle == 1)
                     {
                         arrLog = new ArrayList();
                         arrLog.Add("桶号复位成功  Bucket");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.FATAL, bsLogName);
                     }
-                    else if (Funtion == 2)
+                    else if (writeHandle == 2)
                     {
                         arrLog = new ArrayList();
                         arrLog.Add("扫描完成旗标复位成功 Scan");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.FATAL, bsLogName);
                     }
-                    else if (Funtion == 3)//3.写入桶号 
+                    else if (writeHandle == 3)//3.写入桶号 
                     {
                         arrLog = new ArrayList();
                         arrLog.Add("桶号写入成功");
@@ -88,27 +88,27 @@ namespace ControllerLib.Business.Component
                     // On failure the same write is reissued through BarcodeCodeScanningWrite.
                     // There is no retry limit, so a write that keeps failing is repeated for as
                     // long as its callbacks keep arriving.
-                    if (Funtion == 1)
+                    if (writeHandle == 1)
                     {
                         Dictionary<string, int> BucketOKFlag1 = new Dictionary<string, int>();
                         BucketOKFlag1.Add("BucketNo", 0);
                         BarcodeCodeScanningWrite(BucketOKFlag1);
 
                     }
-                    else if (Funtion == 2)
+                    else if (writeHandle == 2)
                     {
                         Dictionary<string, int> BucketOKFlag2 = new Dictionary<string, int>();
                         BucketOKFlag2.Add("BarcodeScanningOK", 0);
                         BarcodeCodeScanningWrite(BucketOKFlag2);
                     }
-                    else if (Funtion != 3)
+                    else if (writeHandle != 3)
                     {
                         Dictionary<string, int> BucketOKFlag3 = new Dictionary<string, int>();
                         BucketOKFlag3.Add("BarcodeScanningOK", 1);
                         // Recovers the bucket number from the handle, for example handle 15 gives
                         // bucket 5. A failed bucket-number write (handle 3) carries no bucket
                         // number and is not retried.
-                        BucketOKFlag3.Add("BucketNo", Funtion - 10);
+                        BucketOKFlag3.Add("BucketNo", writeHandle - 10);
                         BarcodeCodeScanningWrite(BucketOKFlag3);
                     }
                 }
@@ -131,9 +131,9 @@ namespace ControllerLib.Business.Component
             try
             {
                 //执行打胶配置
-                using (BackgroundWorker _backgroHome = new BackgroundWorker())
+                using (BackgroundWorker barcodeWorker = new BackgroundWorker())
                 {
-                    _backgroHome.DoWork += (send, args) =>
+                    barcodeWorker.DoWork += (send, args) =>
                     {
                         try
                         {
@@ -150,11 +150,11 @@ namespace ControllerLib.Business.Component
                     };
                     // The using block may dispose the worker before the work finishes. This
                     // handler disposes it again once the work completes.
-                    _backgroHome.RunWorkerCompleted += (send, args) =>
+                    barcodeWorker.RunWorkerCompleted += (send, args) =>
                     {
-                        _backgroHome.Dispose();
+                        barcodeWorker.Dispose();
                     };
-                    _backgroHome.RunWorkerAsync();
+                    barcodeWorker.RunWorkerAsync();
                 }
             }
             catch (Exception ex)

@@ -947,7 +947,7 @@ namespace ControllerLib.Business.Component
 
 
                         string type = "";
-                        int setsigleType = 1;
+                        int writeHandle = 1;
 
                         // With several keys the log type is "Scan Bucket". With one key the handle
                         // tells a nonzero bucket (3), a bucket reset to 0 (1) and a scan-flag write
@@ -962,11 +962,11 @@ namespace ControllerLib.Business.Component
                                 // 10, so bucket 5 gives 15 and bucket 0 gives 10. Single-key
                                 // writes use handles 1 to 3, which keeps the two kinds apart in
                                 // the write-complete handler.
-                                setsigleType = dicValue["BucketNo"] + 10;
+                                writeHandle = dicValue["BucketNo"] + 10;
                             }
                             else
                             {
-                                setsigleType = 1;
+                                writeHandle = 1;
                             }
                         }
                         else
@@ -976,18 +976,18 @@ namespace ControllerLib.Business.Component
                                 if (dicValue["BucketNo"] > 0)
                                 {
                                     type = "Bucket：" + dicValue["BucketNo"];
-                                    setsigleType = 3;
+                                    writeHandle = 3;
                                 }
                                 else
                                 {
                                     type = "Bucket 0";
-                                    setsigleType = 1;
+                                    writeHandle = 1;
                                 }
                             }
                             else if (dicValue.ContainsKey("BarcodeScanningOK"))
                             {
                                 type = "Scan";
-                                setsigleType = 2;
+                                writeHandle = 2;
                             }
                         }
 
@@ -999,7 +999,7 @@ namespace ControllerLib.Business.Component
                         // The flag is cleared just before the write and set again only if building
                         // or sending the write throws.
                         isBarcodeCodeScanning = false;
-                        OpcGroupBarcodeScanning.AsyncWrite(items, setsigleType);
+                        OpcGroupBarcodeScanning.AsyncWrite(items, writeHandle);
 
                         arrLog = new ArrayList();
                         arrLog.Add($"写入扫描旗标{type}结束");

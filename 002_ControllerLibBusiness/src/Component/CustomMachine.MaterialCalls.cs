@@ -410,8 +410,8 @@ namespace ControllerLib.Business.Component
                 Model.WorkOrderModel wo = listWorkOrders.Where(wps => wps.WorkOrderProductionEnum == Enum.WorkOrderProductionEnum.InProduction).FirstOrDefault();
                 if (wo != null && wo.SectionDischarges != null)
                 {
-                    var CountSectioDis = wo.SectionDischarges.Where(s => s.SectionDischargeStatus == Enum.SectionDischargeEnum.WaitingDischarge).Count();
-                    if (CountSectioDis > 0)
+                    var waitingSectionCount = wo.SectionDischarges.Where(s => s.SectionDischargeStatus == Enum.SectionDischargeEnum.WaitingDischarge).Count();
+                    if (waitingSectionCount > 0)
                     {
                         Model.SectionDischargeModel sectionDischarge = wo.SectionDischarges.Where(s => s.SectionDischargeStatus == Enum.SectionDischargeEnum.WaitingDischarge).FirstOrDefault();
                         if (sectionDischarge != null && sectionDischarge.ScaleDischarges != null)
@@ -422,7 +422,7 @@ namespace ControllerLib.Business.Component
                                 // A count of 1 means the section being judged is the last waiting
                                 // one of the current batch. Only then is the batch recorded as
                                 // complete.
-                                if (CountSectioDis == 1)
+                                if (waitingSectionCount == 1)
                                 {
                                     ControllerModel.WorkOrderCompletionModel model = new ControllerModel.WorkOrderCompletionModel();
                                     model.WorkOrderNo = wo.WorkOrderNo;

@@ -197,15 +197,15 @@ namespace ControllerLib.Business.Component
                 {
                     // Only the first group named "Alarm" with Num 1 is used. Any further match is
                     // ignored.
-                    var AlarmgroupAlarmGroup = MachineZJServer.Groups.Where(n => n.Name == "Alarm" && n.Num == 1).FirstOrDefault();
-                    if (AlarmgroupAlarmGroup != null)
+                    var alarmGroup = MachineZJServer.Groups.Where(n => n.Name == "Alarm" && n.Num == 1).FirstOrDefault();
+                    if (alarmGroup != null)
                     {
-                        if (AlarmgroupAlarmGroup.Items != null)
+                        if (alarmGroup.Items != null)
                         {
                             // The subscription reads PC alarm changes, and the group made from the
                             // same items is used for writing them back.
-                            PCAlarmScalesSubscription = new ZJSubscription(MachineSystemSession, AlarmgroupAlarmGroup.Items, "PCAlarm", DataChangePCAlarmSubscription);
-                            ZJGroupAlarm = MachineSystemSession.CreateGroup(AlarmgroupAlarmGroup.Items, "PCAlarm");
+                            PCAlarmScalesSubscription = new ZJSubscription(MachineSystemSession, alarmGroup.Items, "PCAlarm", DataChangePCAlarmSubscription);
+                            ZJGroupAlarm = MachineSystemSession.CreateGroup(alarmGroup.Items, "PCAlarm");
                             // Write completions for the PC alarm group arrive at this handler.
                             ZJGroupAlarm.AsyncWriteComplete += ZJGroupAlarm_AsyncWriteComplete;
                         }
@@ -282,45 +282,45 @@ namespace ControllerLib.Business.Component
                 {
                     // This uses the same group rule as the PC alarms, but looks it up on the OPC
                     // server instead of the ZJ server.
-                    var AlarmgroupAlarmGroup = MachineOpcServer.Groups.Where(n => n.Name == "Alarm" && n.Num == 1).FirstOrDefault();
-                    if (AlarmgroupAlarmGroup != null)
+                    var alarmGroup = MachineOpcServer.Groups.Where(n => n.Name == "Alarm" && n.Num == 1).FirstOrDefault();
+                    if (alarmGroup != null)
                     {
-                        if (AlarmgroupAlarmGroup.Items != null)
+                        if (alarmGroup.Items != null)
                         {
                             int ZJTake = 0;
                             if (MachineOpcServer.CommType == 0)
                             {
-                                ZJTake = AlarmgroupAlarmGroup.Items.Count();
+                                ZJTake = alarmGroup.Items.Count();
                             }
                             else
                             {
                                 ZJTake = 100;
                             }
-                            List<List<Opc.Ua.Reference.Client.Device.Item>> ALItemList = new List<List<Opc.Ua.Reference.Client.Device.Item>>();
+                            List<List<Opc.Ua.Reference.Client.Device.Item>> alarmItemBlocks = new List<List<Opc.Ua.Reference.Client.Device.Item>>();
                             var take = 100;
-                            for (var skip = 0; skip < AlarmgroupAlarmGroup.Items.Count; skip += 100)
+                            for (var skip = 0; skip < alarmGroup.Items.Count; skip += 100)
                             {
                                 // Take grows by 100 as skip does, so each block is the next
                                 // hundred items. For skip=200, Take(300) gives items 0..299 and
                                 // Skip(200) leaves 200..299. A list of 250 items gives blocks of
                                 // 100, 100 and 50, and an empty list gives no blocks.
-                                ALItemList.Add(AlarmgroupAlarmGroup.Items.Take(take).Skip(skip).ToList());
+                                alarmItemBlocks.Add(alarmGroup.Items.Take(take).Skip(skip).ToList());
                                 take += 100;
                             }
                             // There is one subscription per block of up to a hundred items.
                             // Calling this again replaces the array.
-                            OpcuaAlarmScalesSubscription = new IOpcuaSubscription[ALItemList.Count()];
+                            OpcuaAlarmScalesSubscription = new IOpcuaSubscription[alarmItemBlocks.Count()];
                             for (int i = 0; i < OpcuaAlarmScalesSubscription.Length; i++)
                             {
                                 // CommType 0 selects the ZJ subscription type and any other value
                                 // selects OPC UA. The blocks are the same either way.
                                 if (MachineOpcServer.CommType == 0)
                                 {
-                                    OpcuaAlarmScalesSubscription[i] = new ZJSubscription(MachineOpcuaSession, ALItemList[i], "Alarm", DataChangeAlarmSubscription);
+                                    OpcuaAlarmScalesSubscription[i] = new ZJSubscription(MachineOpcuaSession, alarmItemBlocks[i], "Alarm", DataChangeAlarmSubscription);
                                 }
                                 else
                                 {
-                                    OpcuaAlarmScalesSubscription[i] = new OpcuaSubscription(MachineOpcuaSession, ALItemList[i], "Alarm", DataChangeAlarmSubscription);
+                                    OpcuaAlarmScalesSubscription[i] = new OpcuaSubscription(MachineOpcuaSession, alarmItemBlocks[i], "Alarm", DataChangeAlarmSubscription);
                                 }
                             }
 

@@ -33,10 +33,10 @@ namespace ControllerLib.Business.Component
                 {
                     Scale.MeasuringSection.SectionProductionEnum = SectionProductionEnum.Complete;
 
-                    WorkOrderModel CuttentWorkOder = listWorkOrders.Where(wps => wps.WorkOrderNo == Scale.MeasuringSection.WorkOrderNo).FirstOrDefault();
-                    if (CuttentWorkOder != null && CuttentWorkOder.ScaleFormulaModels != null)
+                    WorkOrderModel sectionWorkOrder = listWorkOrders.Where(wps => wps.WorkOrderNo == Scale.MeasuringSection.WorkOrderNo).FirstOrDefault();
+                    if (sectionWorkOrder != null && sectionWorkOrder.ScaleFormulaModels != null)
                     {
-                        ScaleFormulaModel scaleFormulaModel = CuttentWorkOder.ScaleFormulaModels.Where(st => st.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
+                        ScaleFormulaModel scaleFormulaModel = sectionWorkOrder.ScaleFormulaModels.Where(st => st.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
                         if (scaleFormulaModel != null && scaleFormulaModel.SectionFormulaModels != null)
                         {
                             // The lowest-numbered section still in measurement is the one closed,
@@ -61,9 +61,9 @@ namespace ControllerLib.Business.Component
                                     // Without a middle bucket the scale is ready as soon as
                                     // weighing ends. A middle-bucket scale is marked ready in the
                                     // check-weighing handler instead.
-                                    if (CuttentWorkOder.SectionDischarges != null)
+                                    if (sectionWorkOrder.SectionDischarges != null)
                                     {
-                                        SectionDischargeModel sectionDischarge = CuttentWorkOder.SectionDischarges.Where(s => s.Section == sectionFormula.Section).FirstOrDefault();
+                                        SectionDischargeModel sectionDischarge = sectionWorkOrder.SectionDischarges.Where(s => s.Section == sectionFormula.Section).FirstOrDefault();
                                         if (sectionDischarge != null && sectionDischarge.ScaleDischarges != null)
                                         {
                                             foreach (ScaleDischargeModel sd in sectionDischarge.ScaleDischarges)
@@ -151,13 +151,13 @@ namespace ControllerLib.Business.Component
                 if (Scale != null && Scale.MeasuringSection != null && !string.IsNullOrWhiteSpace(Scale.MeasuringSection.WorkOrderNo))
                 {
 
-                    WorkOrderModel CuttentWorkOder = listWorkOrders.Where(wps => wps.WorkOrderNo == Scale.MeasuringSection.WorkOrderNo).FirstOrDefault();
+                    WorkOrderModel sectionWorkOrder = listWorkOrders.Where(wps => wps.WorkOrderNo == Scale.MeasuringSection.WorkOrderNo).FirstOrDefault();
 
-                    if (CuttentWorkOder != null && CuttentWorkOder.SectionDischarges != null)
+                    if (sectionWorkOrder != null && sectionWorkOrder.SectionDischarges != null)
                     {
                         // The discharge entry is matched on MeasuringSection's work order and
                         // section, so this lookup has to stay ahead of the Dispose call below.
-                        SectionDischargeModel sectionDischarge = CuttentWorkOder.SectionDischarges.Where(s => s.Section == Scale.MeasuringSection.Section).FirstOrDefault();
+                        SectionDischargeModel sectionDischarge = sectionWorkOrder.SectionDischarges.Where(s => s.Section == Scale.MeasuringSection.Section).FirstOrDefault();
                         if (sectionDischarge != null && sectionDischarge.ScaleDischarges != null)
                         {
                             foreach (ScaleDischargeModel sd in sectionDischarge.ScaleDischarges)
@@ -169,9 +169,9 @@ namespace ControllerLib.Business.Component
                     }
  
                     Scale.MeasuringSection.Dispose();
-                    if (CuttentWorkOder != null && CuttentWorkOder.ScaleFormulaModels != null)
+                    if (sectionWorkOrder != null && sectionWorkOrder.ScaleFormulaModels != null)
                     {
-                        ScaleFormulaModel scaleFormulaModel = CuttentWorkOder.ScaleFormulaModels.Where(st => st.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
+                        ScaleFormulaModel scaleFormulaModel = sectionWorkOrder.ScaleFormulaModels.Where(st => st.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
                         if (scaleFormulaModel != null && scaleFormulaModel.SectionFormulaModels != null)
                         {
                             // An empty section list also counts as all complete, since 0 equals 0.
@@ -249,12 +249,12 @@ namespace ControllerLib.Business.Component
                 ScaleEx Scale = HostScales.Where(sp => sp != null && sp.ScaleProperty.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
                 if (Scale != null && Scale.MeasuringSection != null && !string.IsNullOrWhiteSpace(Scale.MeasuringSection.WorkOrderNo))
                 {
-                    WorkOrderModel CuttentWorkOder = listWorkOrders.Where(wps => wps.WorkOrderNo == Scale.MeasuringSection.WorkOrderNo).FirstOrDefault();
+                    WorkOrderModel sectionWorkOrder = listWorkOrders.Where(wps => wps.WorkOrderNo == Scale.MeasuringSection.WorkOrderNo).FirstOrDefault();
 
                     #region 修改段备妥
-                    if (CuttentWorkOder != null && CuttentWorkOder.SectionDischarges != null)
+                    if (sectionWorkOrder != null && sectionWorkOrder.SectionDischarges != null)
                     {
-                        SectionDischargeModel sectionDischargeModel = CuttentWorkOder.SectionDischarges.Where(s => s.Section == Scale.MeasuringSection.Section).FirstOrDefault();
+                        SectionDischargeModel sectionDischargeModel = sectionWorkOrder.SectionDischarges.Where(s => s.Section == Scale.MeasuringSection.Section).FirstOrDefault();
                         if (sectionDischargeModel != null && sectionDischargeModel.ScaleDischarges != null)
                         {
                             foreach (ScaleDischargeModel scaleDischargeModel in sectionDischargeModel.ScaleDischarges)
@@ -288,9 +288,9 @@ namespace ControllerLib.Business.Component
                     //工位备妥判断
                     HostScaleReadyJudge();
 
-                    if (CuttentWorkOder != null && CuttentWorkOder.ScaleFormulaModels != null)
+                    if (sectionWorkOrder != null && sectionWorkOrder.ScaleFormulaModels != null)
                     {
-                        ScaleFormulaModel scaleFormulaModel = CuttentWorkOder.ScaleFormulaModels.Where(st => st.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
+                        ScaleFormulaModel scaleFormulaModel = sectionWorkOrder.ScaleFormulaModels.Where(st => st.ScaleType == ScaleProperty.ScaleType).FirstOrDefault();
                         if (scaleFormulaModel != null && scaleFormulaModel.SectionFormulaModels != null)
                         {
                             if (scaleFormulaModel.SectionFormulaModels.Count(scs => scs.SectionProductionEnum == SectionProductionEnum.Complete) == scaleFormulaModel.SectionFormulaModels.Count)
@@ -347,11 +347,11 @@ namespace ControllerLib.Business.Component
                     if (Scale.StaySection != null && !string.IsNullOrWhiteSpace(Scale.StaySection.WorkOrderNo))
                     {
 
-                        WorkOrderModel CuttentWorkOder = listWorkOrders.Where(wps => wps.WorkOrderNo == Scale.StaySection.WorkOrderNo).FirstOrDefault();
+                        WorkOrderModel sectionWorkOrder = listWorkOrders.Where(wps => wps.WorkOrderNo == Scale.StaySection.WorkOrderNo).FirstOrDefault();
 
-                        if (CuttentWorkOder != null && CuttentWorkOder.SectionDischarges != null)
+                        if (sectionWorkOrder != null && sectionWorkOrder.SectionDischarges != null)
                         {
-                            SectionDischargeModel sectionDischarge = CuttentWorkOder.SectionDischarges.Where(s => s.Section == Scale.StaySection.Section).FirstOrDefault();
+                            SectionDischargeModel sectionDischarge = sectionWorkOrder.SectionDischarges.Where(s => s.Section == Scale.StaySection.Section).FirstOrDefault();
                             if (sectionDischarge != null && sectionDischarge.ScaleDischarges != null)
                             {
                                 foreach (ScaleDischargeModel sd in sectionDischarge.ScaleDischarges)

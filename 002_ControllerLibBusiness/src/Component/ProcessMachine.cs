@@ -168,9 +168,9 @@ namespace ControllerLib.Business.Component
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.FATAL, "Process");
 
                     // Only the first line's main scale is checked.
-                    bool bl = ButtonDischargeJudge(MachineAttribute.Lines[0], true, false);
+                    bool hostReady = ButtonDischargeJudge(MachineAttribute.Lines[0], true, false);
 
-                    if (bl)
+                    if (hostReady)
                     {
                         arrLog = new ArrayList();
                         arrLog.Add("主磅备妥,密炼机已提前叫料，执行排料");

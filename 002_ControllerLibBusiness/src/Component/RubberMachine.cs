@@ -384,14 +384,14 @@ namespace ControllerLib.Business.Component
                     // the oldest, so the queue is first in, first out.
                     if (RubberScale.StaySection.Count >= RubberScale.ScaleProperty.RubberSNum)
                     {
-                        var Rsfm = RubberScale.StaySection.FirstOrDefault();
+                        var oldestSection = RubberScale.StaySection.FirstOrDefault();
                         // The end-of-order check uses the batch data of the section that actually
                         // left the line, not the one on the scale.
-                        if (Rsfm.CurrentBatch >= Rsfm.Batch)
+                        if (oldestSection.CurrentBatch >= oldestSection.Batch)
                         {
-                            if (Rsfm.Section == Rsfm.MaxSection)
+                            if (oldestSection.Section == oldestSection.MaxSection)
                             {
-                                WorkOrderEnd(false, Rsfm.WorkOrderNo);
+                                WorkOrderEnd(false, oldestSection.WorkOrderNo);
                             }
                         }
                         RubberScale.ScaleProperty.RemoteCall = false;
@@ -583,14 +583,14 @@ namespace ControllerLib.Business.Component
                 {
                     if (workOrderModel.ScaleFormulaModels.Count(s => s.ScaleType == ScaleTypeEnum.RubberScale) > 0)
                     {
-                        int ScaleCurentBatch = workOrderModel.ScaleFormulaModels.Where(s => s.ScaleType == ScaleTypeEnum.RubberScale).FirstOrDefault().CurrentBatch;
-                        if (workOrderModel.CurrentBatch > ScaleCurentBatch)
+                        int ScaleCurrentBatch = workOrderModel.ScaleFormulaModels.Where(s => s.ScaleType == ScaleTypeEnum.RubberScale).FirstOrDefault().CurrentBatch;
+                        if (workOrderModel.CurrentBatch > ScaleCurrentBatch)
                         {
                             CurrentBatch = workOrderModel.CurrentBatch;
                         }
                         else
                         {
-                            CurrentBatch = ScaleCurentBatch;
+                            CurrentBatch = ScaleCurrentBatch;
                         }
 
                         // The scale's own section is updated at once, but only when it belongs to
