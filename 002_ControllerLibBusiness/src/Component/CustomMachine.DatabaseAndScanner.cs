@@ -587,14 +587,14 @@ namespace ControllerLib.Business.Component
                     string Port = RemoteDBIPArr.Length < 2 || String.IsNullOrEmpty(RemoteDBIPArr[1]) ? "80" : RemoteDBIPArr[1];
                     // The probe waits 500 ms. A port that does not parse as an integer throws, and
                     // the catch below logs it.
-                    bool DatabaseConnectionOK = !CommonFunction.TestConnection(IP, Int32.Parse(Port), 500);
+                    bool DatabaseConnectionLost = !CommonFunction.TestConnection(IP, Int32.Parse(Port), 500);
 
                     // Alarm items are written only when the probed result differs from the stored
                     // connection state. Every item in the group gets the same value.
-                    if (SystemState.RemoteDatabaseConnection != DatabaseConnectionOK)
+                    if (SystemState.RemoteDatabaseConnection != DatabaseConnectionLost)
                     {
 
-                        ZJGroupAlarm.Items.ForEach(v => v.Value = DatabaseConnectionOK);
+                        ZJGroupAlarm.Items.ForEach(v => v.Value = DatabaseConnectionLost);
                         // Handle 0 marks this write as the connection alarm.
                         ZJGroupAlarm.AsyncWrite(ZJGroupAlarm.Items.ToArray(), 0);
                     }

@@ -217,8 +217,8 @@ namespace ControllerLib.Business.Component
                 // array.
                 for (int i = 0; i < HostScales.Count(); i++)
                 {
-                    Server tScaleSeverZJ = OpcServers.Where(nn => nn.CommType == MachineAttribute.CommType && nn.Num == i + 1).FirstOrDefault();
-                    if (tScaleSeverZJ != null)
+                    Server scaleServer = OpcServers.Where(nn => nn.CommType == MachineAttribute.CommType && nn.Num == i + 1).FirstOrDefault();
+                    if (scaleServer != null)
                     {
                         // Scales flagged SamePipeline get the ScaleSamePipeline subtype; both
                         // branches pass the same attributes, so only the created type differs.
@@ -232,7 +232,7 @@ namespace ControllerLib.Business.Component
                                     BlankingWay = MachineAttribute.HostScaleType[i].BlankingWay,
                                     IsMiddleScale = MachineAttribute.HostScaleType[i].MiddleBucket,
                                     SamePipeline = MachineAttribute.HostScaleType[i].SamePipeline,
-                                }, OpcuaConfig, tScaleSeverZJ);
+                                }, OpcuaConfig, scaleServer);
                         }
                         else
                         {
@@ -244,7 +244,7 @@ namespace ControllerLib.Business.Component
                                     BlankingWay = MachineAttribute.HostScaleType[i].BlankingWay,
                                     IsMiddleScale = MachineAttribute.HostScaleType[i].MiddleBucket,
                                     SamePipeline = MachineAttribute.HostScaleType[i].SamePipeline,
-                                }, OpcuaConfig, tScaleSeverZJ);
+                                }, OpcuaConfig, scaleServer);
                         }
 
                         // Handlers are attached only to scales that were created; null slots never
