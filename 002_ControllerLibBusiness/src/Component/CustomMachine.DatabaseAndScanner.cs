@@ -754,7 +754,7 @@ namespace ControllerLib.Business.Component
                         // skipped.
                         if (item.ResultID && item.StatusCode.ToLower() == "good")
                         {
-                            TankNotify TankMaterial = OnS_GetTankRealTime(item.ClientHandle);
+                            TankNotify TankMaterial = GetTankRealTime(item.ClientHandle);
                             if (TankMaterial != null)
                             {
                                 TankMaterial.BucketLock = (bool)item.Value;
@@ -769,7 +769,7 @@ namespace ControllerLib.Business.Component
             }
         }
 
-        protected TankNotify OnS_GetTankRealTime(int Index)
+        protected TankNotify GetTankRealTime(int Index)
         {
             TankNotify _tankNotify = null;
             try
