@@ -195,10 +195,9 @@ namespace ControllerLib.Business.Component
                 bool ScanOK = true;
                 if (obj != null)
                 {
-                    bool okOut2 = true;
                     // A state whose text is not "true" or "false" makes TryParse set ScanOK to
                     // false.
-                    okOut2 = bool.TryParse(obj.ToString(), out ScanOK);
+                    bool.TryParse(obj.ToString(), out ScanOK);
                 }
 
                 arrLog = new ArrayList();

@@ -677,8 +677,7 @@ namespace ControllerLib.Business.Component
 
                                 if (propertyInfo != null && propertyInfo.PropertyType.Name == "TankNotify")
                                 {
-                                    object tankValue = (object)propertyInfo.GetValue(TanksRealTime);
-                                    TankNotify tank = (TankNotify)tankValue;
+                                    TankNotify tank = (TankNotify)propertyInfo.GetValue(TanksRealTime);
                                     tank.BucketStock = double.Parse(rowValue["Qty"].ToString()).ToString();
 
                                     // The low-level flag is set only when stock is strictly below
@@ -781,8 +780,7 @@ namespace ControllerLib.Business.Component
                 PropertyInfo propertyInfo = TanksType.GetProperties().FirstOrDefault(x => x.Name == string.Format("TankNotify_N{0}", Index));
                 if (propertyInfo != null && propertyInfo.PropertyType.Name == "TankNotify")
                 {
-                    object tankValue = (object)propertyInfo.GetValue(TanksRealTime);
-                    _tankNotify = (TankNotify)tankValue;
+                    _tankNotify = (TankNotify)propertyInfo.GetValue(TanksRealTime);
                 }
             }
             catch (Exception ex)
