@@ -288,7 +288,7 @@ namespace ControllerLib.Business.Component
                         if (alarmGroup.Items != null)
                         {
                             int ZJTake = 0;
-                            if (MachineOpcServer.CommType == 0)
+                            if (MachineOpcServer.CommType == OPCServerCommTypeEnum.ZJ)
                             {
                                 ZJTake = alarmGroup.Items.Count();
                             }
@@ -314,7 +314,7 @@ namespace ControllerLib.Business.Component
                             {
                                 // CommType 0 selects the ZJ subscription type and any other value
                                 // selects OPC UA. The blocks are the same either way.
-                                if (MachineOpcServer.CommType == 0)
+                                if (MachineOpcServer.CommType == OPCServerCommTypeEnum.ZJ)
                                 {
                                     OpcuaAlarmScalesSubscription[i] = new ZJSubscription(MachineOpcuaSession, alarmItemBlocks[i], "Alarm", DataChangeAlarmSubscription);
                                 }

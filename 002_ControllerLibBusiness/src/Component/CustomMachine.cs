@@ -189,7 +189,7 @@ namespace ControllerLib.Business.Component
                 // CommType 0 selects the ZJ config and session classes; any other value selects
                 // the OPC UA ones. The same test picks the session and handshake types further
                 // down.
-                if (MachineOpcServer.CommType == 0)
+                if (MachineOpcServer.CommType == OPCServerCommTypeEnum.ZJ)
                 {
                     // 设备的OPC
                     OpcuaConfig = new ZJConfig(MachineOpcServer);
@@ -285,7 +285,7 @@ namespace ControllerLib.Business.Component
                 }
                 #endregion
                 #region "连接机器人远程控制"
-                if (MachineOpcServer.CommType == 0)
+                if (MachineOpcServer.CommType == OPCServerCommTypeEnum.ZJ)
                 {
                     // 设备的OPC
                     MachineOpcuaSession = new ZJSession(OpcuaConfig, MachineOpcServer);
@@ -378,7 +378,7 @@ namespace ControllerLib.Business.Component
                 #region "对PLC的第一类通知指令"
                 // 对PLC的第一类通知指令
 
-                if (MachineOpcServer.CommType == 0)
+                if (MachineOpcServer.CommType == OPCServerCommTypeEnum.ZJ)
                 {
                     // Each group is looked up by name; a missing "Restart", "Stop",
                     // "A_DischargeComplete" or "B_DischargeComplete" group throws here and skips
@@ -391,7 +391,7 @@ namespace ControllerLib.Business.Component
                 }
                 PCRequestHandshakeRestart.DeviceActionComplete += PCRequestHandshakeRestart_DeviceActionComplete;
 
-                if (MachineOpcServer.CommType == 0)
+                if (MachineOpcServer.CommType == OPCServerCommTypeEnum.ZJ)
                 {
                     PCRequestHandshakeStop = new ZJPCRequestHandshake(MachineOpcuaSession, MachineOpcServer.Groups.Where(g => g.Name == "Stop").FirstOrDefault().Items, "Stop");
                 }
@@ -401,7 +401,7 @@ namespace ControllerLib.Business.Component
                 }
                 PCRequestHandshakeStop.DeviceActionComplete += PCRequestHandshakeStop_DeviceActionComplete;
 
-                if (MachineOpcServer.CommType == 0)
+                if (MachineOpcServer.CommType == OPCServerCommTypeEnum.ZJ)
                 {
                     PCRequestHandshakeA_DischargeComplete = new ZJPCRequestHandshake(MachineOpcuaSession, MachineOpcServer.Groups.Where(g => g.Name == "A_DischargeComplete").FirstOrDefault().Items, "A_DischargeComplete");
                 }
@@ -411,7 +411,7 @@ namespace ControllerLib.Business.Component
                 }
                 PCRequestHandshakeA_DischargeComplete.DeviceActionComplete += PCRequestHandshakeA_DischargeComplete_DeviceActionComplete;
 
-                if (MachineOpcServer.CommType == 0)
+                if (MachineOpcServer.CommType == OPCServerCommTypeEnum.ZJ)
                 {
                     PCRequestHandshakeB_DischargeComplete = new ZJPCRequestHandshake(MachineOpcuaSession, MachineOpcServer.Groups.Where(g => g.Name == "B_DischargeComplete").FirstOrDefault().Items, "B_DischargeComplete");
                 }

@@ -52,7 +52,7 @@ namespace ControllerLib.Business.Component
 
                 // With CommType 0 the mixer gets its own ZJConfig built from its server. Otherwise
                 // it shares the inherited OpcuaConfig.
-                if (MixerMachineOpcServer.CommType == 0)
+                if (MixerMachineOpcServer.CommType == OPCServerCommTypeEnum.ZJ)
                 {
                     MixerOpcuaConfig = new ZJConfig(MixerMachineOpcServer);
                     MixerMachine = new ControllerLib.Business.Scales.MixerEx(systemConfig, MixerOpcuaConfig,
