@@ -149,7 +149,7 @@ namespace ControllerLib.Business.Component
                 // value 0 or Discharging; every other status counts as done. For example, with
                 // sections Complete, Complete and 0 this count is 1, so nothing below runs on this
                 // pass.
-                if (workOrderModel.SectionDischarges.Count(kr => kr.SectionDischargeStatus == 0 || kr.SectionDischargeStatus == SectionDischargeEnum.Discharging) == 0)
+                if (workOrderModel.SectionDischarges.Count(kr => kr.SectionDischargeStatus == SectionDischargeEnum.WaitingDischarge || kr.SectionDischargeStatus == SectionDischargeEnum.Discharging) == 0)
                 {
                     //取消呼叫状态
                     if (MachineAttribute.Lines.Count() > 1)
@@ -192,7 +192,7 @@ namespace ControllerLib.Business.Component
                         // called order picked at the end of this method restarts weighing.
                         if (MachineAttribute.Lines.Count() > 1)
                         {
-                            foreach (ScaleFormulaModel itemScaleFormula in workOrderModel.ScaleFormulaModels.Where(st => st.ScaleType != 0))
+                            foreach (ScaleFormulaModel itemScaleFormula in workOrderModel.ScaleFormulaModels.Where(st => st.ScaleType != ScaleTypeEnum.RubberScale))
                             {
                                 if (itemScaleFormula.SectionFormulaModels != null)
                                 {
@@ -213,7 +213,7 @@ namespace ControllerLib.Business.Component
                             //修改为单机流程为断流执行
                             if (!MachineAttribute.IsContinuousBatch)
                             {
-                                foreach (ScaleFormulaModel itemScaleFormula in workOrderModel.ScaleFormulaModels.Where(st => st.ScaleType != 0))
+                                foreach (ScaleFormulaModel itemScaleFormula in workOrderModel.ScaleFormulaModels.Where(st => st.ScaleType != ScaleTypeEnum.RubberScale))
                                 {
                                     if (itemScaleFormula.SectionFormulaModels != null)
                                     {
@@ -428,7 +428,7 @@ namespace ControllerLib.Business.Component
                     // Only scales whose ScaleType is greater than zero are weighed. The batch
                     // counters are copied from the order before MeasurementStart, so each scale
                     // starts with the current batch numbers.
-                    foreach (ScaleFormulaModel ItemScaleFormula in workOrderModel.ScaleFormulaModels.Where(s => (int)s.ScaleType > 0))
+                    foreach (ScaleFormulaModel ItemScaleFormula in workOrderModel.ScaleFormulaModels.Where(s => s.ScaleType > ScaleTypeEnum.RubberScale))
                     {
                         //当前执行工单当前批次
                         ItemScaleFormula.CurrentBatch = workOrderModel.CurrentBatch;

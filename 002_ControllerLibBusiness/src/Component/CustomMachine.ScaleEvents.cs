@@ -440,7 +440,7 @@ namespace ControllerLib.Business.Component
 
                 // At least one scale formula must have a ScaleType above zero. Formulas with
                 // ScaleType 0 add no material rows.
-                if (InProductionWorkOrder != null && InProductionWorkOrder.ScaleFormulaModels != null&& InProductionWorkOrder.ScaleFormulaModels.Count(ft=>ft.ScaleType > 0)>0)
+                if (InProductionWorkOrder != null && InProductionWorkOrder.ScaleFormulaModels != null&& InProductionWorkOrder.ScaleFormulaModels.Count(ft=>ft.ScaleType > ScaleTypeEnum.RubberScale)>0)
                 {
                     CurrentWorkOrder.WorkOrderNo = InProductionWorkOrder.WorkOrderNo;
                     CurrentWorkOrder.FormulaNo = InProductionWorkOrder.FormulaNo;
@@ -454,7 +454,7 @@ namespace ControllerLib.Business.Component
                     int RubberCurrentBatch = 0;
                     foreach (ScaleFormulaModel scaleFormula in InProductionWorkOrder.ScaleFormulaModels)
                     {
-                        if (scaleFormula.ScaleType != 0 && scaleFormula.SectionFormulaModels != null)
+                        if (scaleFormula.ScaleType != ScaleTypeEnum.RubberScale && scaleFormula.SectionFormulaModels != null)
                         {
                             foreach (SectionFormulaModel sectionFormula in scaleFormula.SectionFormulaModels)
                             {
