@@ -41,13 +41,13 @@ namespace ControllerLib.Business.Component
                         Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "ACALL"); 
                         // Only the first order in the list for this line is considered, whatever
                         // its state.
-                        Model.WorkOrderModel wo = listWorkOrders.Where(wps => wps.LineNo == MachineAttribute.Lines[0]).FirstOrDefault();
-                        if (wo != null)
+                        Model.WorkOrderModel lineOrder = listWorkOrders.Where(wps => wps.LineNo == MachineAttribute.Lines[0]).FirstOrDefault();
+                        if (lineOrder != null)
                         {
                             arrLog = new ArrayList();
                             arrLog.Add("存在下料的工单");
                             Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "ACALL");
-                            if (wo.Call)
+                            if (lineOrder.Call)
                             {
                                 arrLog = new ArrayList();
                                 arrLog.Add("已经叫料，执行判断判断");
@@ -56,7 +56,7 @@ namespace ControllerLib.Business.Component
                                 // InProduction. A called order that is not yet in production never
                                 // discharges from this branch.
                                 bool IsDischargeRun = ButtonDischargeJudge(MachineAttribute.Lines[0], true, false);
-                                if (wo.WorkOrderProductionEnum == Enum.WorkOrderProductionEnum.InProduction)
+                                if (lineOrder.WorkOrderProductionEnum == Enum.WorkOrderProductionEnum.InProduction)
                                 {
                                     if (IsDischargeRun)
                                     {
@@ -92,9 +92,9 @@ namespace ControllerLib.Business.Component
                                     arrLog = new ArrayList();
                                     arrLog.Add("叫料成功，执行计量动作");
                                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "ACALL");
-                                    OnUpdateWorkOrderState(wo.WorkOrderNo, 2);
-                                    wo.Call = true;
-                                    wo.WorkOrderProductionEnum = Enum.WorkOrderProductionEnum.InProduction;
+                                    OnUpdateWorkOrderState(lineOrder.WorkOrderNo, 2);
+                                    lineOrder.Call = true;
+                                    lineOrder.WorkOrderProductionEnum = Enum.WorkOrderProductionEnum.InProduction;
                                     RefreshCurrentBatchFormula();
                                     WeighRun();
                                 }
@@ -104,8 +104,8 @@ namespace ControllerLib.Business.Component
                                     // not put into production. On its next call it takes the
                                     // already-called branch, and there it is not discharged while
                                     // it is not InProduction. This method never starts it later.
-                                    OnUpdateWorkOrderState(wo.WorkOrderNo, 2);
-                                    wo.Call = true;
+                                    OnUpdateWorkOrderState(lineOrder.WorkOrderNo, 2);
+                                    lineOrder.Call = true;
                                     arrLog = new ArrayList();
                                     arrLog.Add("有正在生产的工单");
                                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "ACALL");
@@ -120,24 +120,24 @@ namespace ControllerLib.Business.Component
                             // This reloads pending orders for this line only. The list is searched
                             // again afterwards, and if it is still empty only a log is written.
                             GetWorkOrder(new string[] { MachineAttribute.Lines[0] }, false);
-                            Model.WorkOrderModel wos = listWorkOrders.Where(wps => wps.LineNo == MachineAttribute.Lines[0]).FirstOrDefault();
-                            if (wos != null)
+                            Model.WorkOrderModel reloadedOrder = listWorkOrders.Where(wps => wps.LineNo == MachineAttribute.Lines[0]).FirstOrDefault();
+                            if (reloadedOrder != null)
                             {
                                 arrLog = new ArrayList();
                                 arrLog.Add("有需要生产的工单");
                                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "ACALL");
                                 if (listWorkOrders.Count(ps => ps.WorkOrderProductionEnum == Enum.WorkOrderProductionEnum.InProduction) == 0)
                                 {
-                                    OnUpdateWorkOrderState(wos.WorkOrderNo, 2);
-                                    wos.Call = true;
-                                    wos.WorkOrderProductionEnum = Enum.WorkOrderProductionEnum.InProduction;
+                                    OnUpdateWorkOrderState(reloadedOrder.WorkOrderNo, 2);
+                                    reloadedOrder.Call = true;
+                                    reloadedOrder.WorkOrderProductionEnum = Enum.WorkOrderProductionEnum.InProduction;
                                     RefreshCurrentBatchFormula();
                                     WeighRun();
                                 }
                                 else
                                 {
-                                    OnUpdateWorkOrderState(wos.WorkOrderNo, 2);
-                                    wos.Call = true;
+                                    OnUpdateWorkOrderState(reloadedOrder.WorkOrderNo, 2);
+                                    reloadedOrder.Call = true;
                                     arrLog = new ArrayList();
                                     arrLog.Add("有正在生产的工单");
                                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "ACALL");
@@ -204,19 +204,19 @@ namespace ControllerLib.Business.Component
                         Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "BCALL");
                         // Only the first order in the list for Lines[1] is considered, whatever
                         // its state.
-                        Model.WorkOrderModel wos = listWorkOrders.Where(wps => wps.LineNo == MachineAttribute.Lines[1]).FirstOrDefault();
-                        if (wos != null)
+                        Model.WorkOrderModel lineOrder = listWorkOrders.Where(wps => wps.LineNo == MachineAttribute.Lines[1]).FirstOrDefault();
+                        if (lineOrder != null)
                         {
                             arrLog = new ArrayList();
                             arrLog.Add("存在生产的工单");
                             Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "BCALL");
-                            if (wos.Call)
+                            if (lineOrder.Call)
                             {
                                 arrLog = new ArrayList();
                                 arrLog.Add("已经叫料，判断是否排料");
                                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "BCALL");
                                 bool IsDischargeRun = ButtonDischargeJudge(MachineAttribute.Lines[1], true, false);
-                                if (wos.WorkOrderProductionEnum == Enum.WorkOrderProductionEnum.InProduction)
+                                if (lineOrder.WorkOrderProductionEnum == Enum.WorkOrderProductionEnum.InProduction)
                                 {
                                     if (IsDischargeRun)
                                     {
@@ -246,16 +246,16 @@ namespace ControllerLib.Business.Component
                                     arrLog = new ArrayList();
                                     arrLog.Add("无正在生产的工单，执行生产");
                                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "BCALL");
-                                    OnUpdateWorkOrderState(wos.WorkOrderNo, 2);
-                                    wos.Call = true;
-                                    wos.WorkOrderProductionEnum = Enum.WorkOrderProductionEnum.InProduction;
+                                    OnUpdateWorkOrderState(lineOrder.WorkOrderNo, 2);
+                                    lineOrder.Call = true;
+                                    lineOrder.WorkOrderProductionEnum = Enum.WorkOrderProductionEnum.InProduction;
                                     RefreshCurrentBatchFormula();
                                     WeighRun();
                                 }
                                 else
                                 {
-                                    OnUpdateWorkOrderState(wos.WorkOrderNo, 2);
-                                    wos.Call = true;
+                                    OnUpdateWorkOrderState(lineOrder.WorkOrderNo, 2);
+                                    lineOrder.Call = true;
                                     arrLog = new ArrayList();
                                     arrLog.Add("有正在生产的工单");
                                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "BCALL");
@@ -270,24 +270,24 @@ namespace ControllerLib.Business.Component
                             // As for line A, this reloads only Lines[1] and searches the list
                             // again. An empty result only logs.
                             GetWorkOrder(new string[] { MachineAttribute.Lines[1] }, false);
-                            Model.WorkOrderModel wot = listWorkOrders.Where(wps => wps.LineNo == MachineAttribute.Lines[1]).FirstOrDefault();
-                            if (wot != null)
+                            Model.WorkOrderModel reloadedOrder = listWorkOrders.Where(wps => wps.LineNo == MachineAttribute.Lines[1]).FirstOrDefault();
+                            if (reloadedOrder != null)
                             {
                                 if (listWorkOrders.Count(ps => ps.WorkOrderProductionEnum == Enum.WorkOrderProductionEnum.InProduction) == 0)
                                 {
                                     arrLog = new ArrayList();
                                     arrLog.Add("获取到工单，执行生产");
                                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "BCALL");
-                                    OnUpdateWorkOrderState(wot.WorkOrderNo, 2);
-                                    wot.Call = true;
-                                    wot.WorkOrderProductionEnum = Enum.WorkOrderProductionEnum.InProduction;
+                                    OnUpdateWorkOrderState(reloadedOrder.WorkOrderNo, 2);
+                                    reloadedOrder.Call = true;
+                                    reloadedOrder.WorkOrderProductionEnum = Enum.WorkOrderProductionEnum.InProduction;
                                     RefreshCurrentBatchFormula();
                                     WeighRun();
                                 }
                                 else
                                 {
-                                    OnUpdateWorkOrderState(wot.WorkOrderNo, 2);
-                                    wot.Call = true;
+                                    OnUpdateWorkOrderState(reloadedOrder.WorkOrderNo, 2);
+                                    reloadedOrder.Call = true;
                                     arrLog = new ArrayList();
                                     arrLog.Add("获取到工单，有工单正在生产");
                                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MachineStatus, "BCALL");
@@ -327,10 +327,10 @@ namespace ControllerLib.Business.Component
             {
                 arrLog = new ArrayList();
                 arrLog.Add("开始排料");
-                Model.WorkOrderModel wo = listWorkOrders.Where(wps => wps.WorkOrderProductionEnum == Enum.WorkOrderProductionEnum.InProduction).FirstOrDefault();
-                if(wo != null && wo.SectionDischarges != null)
+                Model.WorkOrderModel inProductionOrder = listWorkOrders.Where(wps => wps.WorkOrderProductionEnum == Enum.WorkOrderProductionEnum.InProduction).FirstOrDefault();
+                if(inProductionOrder != null && inProductionOrder.SectionDischarges != null)
                 {
-                    Model.SectionDischargeModel sectionDischarge = wo.SectionDischarges.Where(s => s.SectionDischargeStatus == Enum.SectionDischargeEnum.WaitingDischarge).FirstOrDefault();
+                    Model.SectionDischargeModel sectionDischarge = inProductionOrder.SectionDischarges.Where(s => s.SectionDischargeStatus == Enum.SectionDischargeEnum.WaitingDischarge).FirstOrDefault();
                     if(sectionDischarge != null && sectionDischarge.ScaleDischarges != null)
                     {
                         arrLog.Add(string.Format("工单号{0},批次{1}，排料段{2}", sectionDischarge.WorkOrderNo, sectionDischarge.CurrentBatch, sectionDischarge.Section));
@@ -361,11 +361,11 @@ namespace ControllerLib.Business.Component
                                     Thread.Sleep(ItemDischarge.Interval * 1000);
                                     if (MachineAttribute.Lines != null && MachineAttribute.Lines.Count() > 1)
                                     {
-                                        if (wo.LineNo == MachineAttribute.Lines[0])
+                                        if (inProductionOrder.LineNo == MachineAttribute.Lines[0])
                                         {
                                             LineIndex = 1;
                                         }
-                                        else if (wo.LineNo == MachineAttribute.Lines[1])
+                                        else if (inProductionOrder.LineNo == MachineAttribute.Lines[1])
                                         {
                                             LineIndex = 2;
                                         }
@@ -407,13 +407,13 @@ namespace ControllerLib.Business.Component
         {
             try
             {
-                Model.WorkOrderModel wo = listWorkOrders.Where(wps => wps.WorkOrderProductionEnum == Enum.WorkOrderProductionEnum.InProduction).FirstOrDefault();
-                if (wo != null && wo.SectionDischarges != null)
+                Model.WorkOrderModel inProductionOrder = listWorkOrders.Where(wps => wps.WorkOrderProductionEnum == Enum.WorkOrderProductionEnum.InProduction).FirstOrDefault();
+                if (inProductionOrder != null && inProductionOrder.SectionDischarges != null)
                 {
-                    var waitingSectionCount = wo.SectionDischarges.Where(s => s.SectionDischargeStatus == Enum.SectionDischargeEnum.WaitingDischarge).Count();
+                    var waitingSectionCount = inProductionOrder.SectionDischarges.Where(s => s.SectionDischargeStatus == Enum.SectionDischargeEnum.WaitingDischarge).Count();
                     if (waitingSectionCount > 0)
                     {
-                        Model.SectionDischargeModel sectionDischarge = wo.SectionDischarges.Where(s => s.SectionDischargeStatus == Enum.SectionDischargeEnum.WaitingDischarge).FirstOrDefault();
+                        Model.SectionDischargeModel sectionDischarge = inProductionOrder.SectionDischarges.Where(s => s.SectionDischargeStatus == Enum.SectionDischargeEnum.WaitingDischarge).FirstOrDefault();
                         if (sectionDischarge != null && sectionDischarge.ScaleDischarges != null)
                         {
                             // An empty ScaleDischarges list also counts as all scales ready.
@@ -425,23 +425,23 @@ namespace ControllerLib.Business.Component
                                 if (waitingSectionCount == 1)
                                 {
                                     ControllerModel.WorkOrderCompletionModel model = new ControllerModel.WorkOrderCompletionModel();
-                                    model.WorkOrderNo = wo.WorkOrderNo;
-                                    model.Batch = wo.CurrentBatch;
+                                    model.WorkOrderNo = inProductionOrder.WorkOrderNo;
+                                    model.Batch = inProductionOrder.CurrentBatch;
                                     // A batch is recorded only when it is above FinishBatch, so
                                     // judging the same batch again does not add a second
                                     // completion row.
-                                    if (model.Batch > wo.FinishBatch)
+                                    if (model.Batch > inProductionOrder.FinishBatch)
                                     {
                                         // FinishBatch is raised in memory before the two database
                                         // writes. If either write throws, a later call for this
                                         // batch skips them, because Batch is no longer above
                                         // FinishBatch.
-                                        wo.FinishBatch = model.Batch;
+                                        inProductionOrder.FinishBatch = model.Batch;
                                         //添加到数据库
                                         AddWorkOrderCompletion(model);
-                                        UpdateWorkOrderFinishBatch(wo.WorkOrderNo, model.Batch);
+                                        UpdateWorkOrderFinishBatch(inProductionOrder.WorkOrderNo, model.Batch);
                                     }
-                                    if (wo.CurrentBatch >= wo.TargetBatch)
+                                    if (inProductionOrder.CurrentBatch >= inProductionOrder.TargetBatch)
                                     {
                                         // State 1 is sent when TargetBatch is below Batch,
                                         // otherwise state 3. For example, TargetBatch 5 with Batch
@@ -449,7 +449,7 @@ namespace ControllerLib.Business.Component
                                         // This runs on every last-section judgement once
                                         // CurrentBatch reaches TargetBatch, not only the first
                                         // time.
-                                        OnUpdateWorkOrderState(wo.WorkOrderNo, wo.TargetBatch < wo.Batch ? 1 : 3);
+                                        OnUpdateWorkOrderState(inProductionOrder.WorkOrderNo, inProductionOrder.TargetBatch < inProductionOrder.Batch ? 1 : 3);
                                     }
                                 }
                                 // This runs for every section whose scales are all ready, not only
