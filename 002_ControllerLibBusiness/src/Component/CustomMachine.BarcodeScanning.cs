@@ -90,26 +90,26 @@ namespace ControllerLib.Business.Component
                     // long as its callbacks keep arriving.
                     if (writeHandle == 1)
                     {
-                        Dictionary<string, int> BucketOKFlag1 = new Dictionary<string, int>();
-                        BucketOKFlag1.Add("BucketNo", 0);
-                        BarcodeCodeScanningWrite(BucketOKFlag1);
+                        Dictionary<string, int> bucketReset = new Dictionary<string, int>();
+                        bucketReset.Add("BucketNo", 0);
+                        BarcodeCodeScanningWrite(bucketReset);
 
                     }
                     else if (writeHandle == 2)
                     {
-                        Dictionary<string, int> BucketOKFlag2 = new Dictionary<string, int>();
-                        BucketOKFlag2.Add("BarcodeScanningOK", 0);
-                        BarcodeCodeScanningWrite(BucketOKFlag2);
+                        Dictionary<string, int> scanFlagReset = new Dictionary<string, int>();
+                        scanFlagReset.Add("BarcodeScanningOK", 0);
+                        BarcodeCodeScanningWrite(scanFlagReset);
                     }
                     else if (writeHandle != 3)
                     {
-                        Dictionary<string, int> BucketOKFlag3 = new Dictionary<string, int>();
-                        BucketOKFlag3.Add("BarcodeScanningOK", 1);
+                        Dictionary<string, int> scanAndBucket = new Dictionary<string, int>();
+                        scanAndBucket.Add("BarcodeScanningOK", 1);
                         // Recovers the bucket number from the handle, for example handle 15 gives
                         // bucket 5. A failed bucket-number write (handle 3) carries no bucket
                         // number and is not retried.
-                        BucketOKFlag3.Add("BucketNo", writeHandle - 10);
-                        BarcodeCodeScanningWrite(BucketOKFlag3);
+                        scanAndBucket.Add("BucketNo", writeHandle - 10);
+                        BarcodeCodeScanningWrite(scanAndBucket);
                     }
                 }
             }

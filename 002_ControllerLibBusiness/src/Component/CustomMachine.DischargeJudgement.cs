@@ -360,8 +360,8 @@ namespace ControllerLib.Business.Component
                 if (HostScales != null)
                 {
                     //磅秤的阀门打开则为配料中
-                    int currentState = HostScales.Count(se => se != null && se.ConduitStateValues.Any(v => v.Value));
-                    if (currentState > 0)
+                    int meteringScaleCount = HostScales.Count(se => se != null && se.ConduitStateValues.Any(v => v.Value));
+                    if (meteringScaleCount > 0)
                     {
                         return true;
                     }
@@ -392,8 +392,8 @@ namespace ControllerLib.Business.Component
                 if (workOrderModel != null && workOrderModel.WorkOrderProductionEnum == WorkOrderProductionEnum.InProduction && workOrderModel.SectionDischarges != null)
                 {
                     //获取正在进行排料的段
-                    int currentDischargeStatus = workOrderModel.SectionDischarges.Count(s => s.SectionDischargeStatus == SectionDischargeEnum.Discharging);
-                    if (currentDischargeStatus > 0)
+                    int dischargingSectionCount = workOrderModel.SectionDischarges.Count(s => s.SectionDischargeStatus == SectionDischargeEnum.Discharging);
+                    if (dischargingSectionCount > 0)
                     {
                         Result = true;
                     }

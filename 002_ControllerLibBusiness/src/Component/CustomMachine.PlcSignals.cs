@@ -759,16 +759,16 @@ namespace ControllerLib.Business.Component
         {
             try
             {
-                bool IfAuto = this.SystemState.Auto;
+                bool isAuto = this.SystemState.Auto;
                 foreach (var item in this.OpcGroupAM.Items)
                 {
                     if (item.ClientHandle == 1)
                     {
-                        item.Value = !IfAuto;
+                        item.Value = !isAuto;
                     }
                     else if (item.ClientHandle == 2)
                     {
-                        item.Value = (IfAuto);
+                        item.Value = (isAuto);
                     }
                 }
                 OpcGroupAM.AsyncWrite(OpcGroupAM.Items.ToArray(), 0);
