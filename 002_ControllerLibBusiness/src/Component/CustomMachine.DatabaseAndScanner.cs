@@ -587,14 +587,14 @@ namespace ControllerLib.Business.Component
                     string Port = RemoteDBIPArr.Length < 2 || String.IsNullOrEmpty(RemoteDBIPArr[1]) ? "80" : RemoteDBIPArr[1];
                     // The probe waits 500 ms. A port that does not parse as an integer throws, and
                     // the catch below logs it.
-                    bool DatabaseConnectionOK = !CommonFunction.TestConnection(IP, Int32.Parse(Port), 500);
+                    bool DatabaseConnectionLost = !CommonFunction.TestConnection(IP, Int32.Parse(Port), 500);
 
                     // Alarm items are written only when the probed result differs from the stored
                     // connection state. Every item in the group gets the same value.
-                    if (SystemState.RemoteDatabaseConnection != DatabaseConnectionOK)
+                    if (SystemState.RemoteDatabaseConnection != DatabaseConnectionLost)
                     {
 
-                        ZJGroupAlarm.Items.ForEach(v => v.Value = DatabaseConnectionOK);
+                        ZJGroupAlarm.Items.ForEach(v => v.Value = DatabaseConnectionLost);
                         // Handle 0 marks this write as the connection alarm.
                         ZJGroupAlarm.AsyncWrite(ZJGroupAlarm.Items.ToArray(), 0);
                     }
@@ -677,8 +677,7 @@ namespace ControllerLib.Business.Component
 
                                 if (propertyInfo != null && propertyInfo.PropertyType.Name == "TankNotify")
                                 {
-                                    object tankValue = (object)propertyInfo.GetValue(TanksRealTime);
-                                    TankNotify tank = (TankNotify)tankValue;
+                                    TankNotify tank = (TankNotify)propertyInfo.GetValue(TanksRealTime);
                                     tank.BucketStock = double.Parse(rowValue["Qty"].ToString()).ToString();
 
                                     // The low-level flag is set only when stock is strictly below
@@ -754,7 +753,7 @@ namespace ControllerLib.Business.Component
                         // skipped.
                         if (item.ResultID && item.StatusCode.ToLower() == "good")
                         {
-                            TankNotify TankMaterial = OnS_GetTankRealTime(item.ClientHandle);
+                            TankNotify TankMaterial = GetTankRealTime(item.ClientHandle);
                             if (TankMaterial != null)
                             {
                                 TankMaterial.BucketLock = (bool)item.Value;
@@ -769,7 +768,7 @@ namespace ControllerLib.Business.Component
             }
         }
 
-        protected TankNotify OnS_GetTankRealTime(int Index)
+        protected TankNotify GetTankRealTime(int Index)
         {
             TankNotify _tankNotify = null;
             try
@@ -781,8 +780,7 @@ namespace ControllerLib.Business.Component
                 PropertyInfo propertyInfo = TanksType.GetProperties().FirstOrDefault(x => x.Name == string.Format("TankNotify_N{0}", Index));
                 if (propertyInfo != null && propertyInfo.PropertyType.Name == "TankNotify")
                 {
-                    object tankValue = (object)propertyInfo.GetValue(TanksRealTime);
-                    _tankNotify = (TankNotify)tankValue;
+                    _tankNotify = (TankNotify)propertyInfo.GetValue(TanksRealTime);
                 }
             }
             catch (Exception ex)
@@ -947,7 +945,7 @@ namespace ControllerLib.Business.Component
 
 
                         string type = "";
-                        int setsigleType = 1;
+                        int writeHandle = 1;
 
                         // With several keys the log type is "Scan Bucket". With one key the handle
                         // tells a nonzero bucket (3), a bucket reset to 0 (1) and a scan-flag write
@@ -962,11 +960,11 @@ namespace ControllerLib.Business.Component
                                 // 10, so bucket 5 gives 15 and bucket 0 gives 10. Single-key
                                 // writes use handles 1 to 3, which keeps the two kinds apart in
                                 // the write-complete handler.
-                                setsigleType = dicValue["BucketNo"] + 10;
+                                writeHandle = dicValue["BucketNo"] + 10;
                             }
                             else
                             {
-                                setsigleType = 1;
+                                writeHandle = 1;
                             }
                         }
                         else
@@ -976,18 +974,18 @@ namespace ControllerLib.Business.Component
                                 if (dicValue["BucketNo"] > 0)
                                 {
                                     type = "Bucket：" + dicValue["BucketNo"];
-                                    setsigleType = 3;
+                                    writeHandle = 3;
                                 }
                                 else
                                 {
                                     type = "Bucket 0";
-                                    setsigleType = 1;
+                                    writeHandle = 1;
                                 }
                             }
                             else if (dicValue.ContainsKey("BarcodeScanningOK"))
                             {
                                 type = "Scan";
-                                setsigleType = 2;
+                                writeHandle = 2;
                             }
                         }
 
@@ -999,7 +997,7 @@ namespace ControllerLib.Business.Component
                         // The flag is cleared just before the write and set again only if building
                         // or sending the write throws.
                         isBarcodeCodeScanning = false;
-                        OpcGroupBarcodeScanning.AsyncWrite(items, setsigleType);
+                        OpcGroupBarcodeScanning.AsyncWrite(items, writeHandle);
 
                         arrLog = new ArrayList();
                         arrLog.Add($"写入扫描旗标{type}结束");
